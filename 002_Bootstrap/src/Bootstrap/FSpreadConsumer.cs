@@ -1,0 +1,392 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Text;
+
+[CompilationMapping(SourceConstructFlags.Module)]
+public static class Program
+{
+    /// <summary>
+    /// Immutable record state for the receive loop: the group name from the Connection event and
+    /// the channel used to send messages to the daemon.
+    /// </summary>
+    [Serializable]
+    [CompilationMapping(SourceConstructFlags.RecordType)]
+    public sealed class ConsumerState : Microsoft.FSharp.Core.IStructuralEquatable, IComparable, Microsoft.FSharp.Core.IStructuralComparable
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal string groupName;
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal FastFunc<Spread.SpreadMessage, Unit> channel;
+
+        [CompilationMapping(SourceConstructFlags.Field, 0)]
+        public string GroupName
+        {
+            get
+            {
+                return groupName;
+            }
+        }
+
+        [CompilationMapping(SourceConstructFlags.Field, 1)]
+        public FastFunc<Spread.SpreadMessage, Unit> Channel
+        {
+            get
+            {
+                return channel;
+            }
+        }
+
+        public ConsumerState(string groupName, FastFunc<Spread.SpreadMessage, Unit> channel)
+        {
+            this.groupName = groupName;
+            this.channel = channel;
+        }
+
+        [DebuggerNonUserCode]
+        public override int GetHashCode()
+        {
+            return GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
+        }
+
+        public int CompareTo(ConsumerState obj)
+        {
+            int i_ = default(int);
+            IComparer dict = default(IComparer);
+            // The ordering is ordinal on the group name first, and the channel is compared only
+            // when the names are equal.
+            i_ = string.CompareOrdinal(groupName, obj.groupName);
+            if (i_ < 0)
+            {
+                return i_;
+            }
+            else
+            {
+                if (i_ > 0)
+                {
+                    return i_;
+                }
+                else
+                {
+                    dict = LanguagePrimitives.FSharpComparer();
+                    FastFunc<Spread.SpreadMessage, Unit> c_ = channel;
+                    FastFunc<Spread.SpreadMessage, Unit> otherChannel = obj.channel;
+                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(dict, c_, otherChannel);
+                }
+            }
+        }
+
+        public int CompareTo(object obj)
+        {
+            // The cast throws InvalidCastException for an object of another type. A null argument
+            // is dereferenced in CompareTo(ConsumerState).
+            return CompareTo((ConsumerState)obj);
+        }
+
+        public int CompareTo(object obj, IComparer comp)
+        {
+            ConsumerState other = (ConsumerState)obj;
+            int i_ = string.CompareOrdinal(groupName, other.groupName);
+            if (i_ < 0)
+            {
+                return i_;
+            }
+            else
+            {
+                if (i_ > 0)
+                {
+                    return i_;
+                }
+                else
+                {
+                    FastFunc<Spread.SpreadMessage, Unit> c_ = channel;
+                    FastFunc<Spread.SpreadMessage, Unit> otherChannel = other.channel;
+                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, c_, otherChannel);
+                }
+            }
+        }
+
+        public int GetHashCode(IEqualityComparer comp)
+        {
+            int n_ = 0;
+            // Both fields are mixed in with the constant -1640531527 and shifts of the running
+            // hash. The channel is hashed first, then the name. A null name contributes 0.
+            int hd_ = -1640531527;
+            FastFunc<Spread.SpreadMessage, Unit> binding = channel;
+            n_ = hd_ + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, binding) + ((n_ << 6) + (n_ >> 2)));
+            hd_ = -1640531527;
+            string nameBinding = groupName;
+            int retval;
+            if (nameBinding != null)
+            {
+                retval = nameBinding.GetHashCode();
+            }
+            else
+            {
+                retval = default(int);
+            }
+            n_ = hd_ + (retval + ((n_ << 6) + (n_ >> 2)));
+            return n_;
+        }
+
+        public bool Equals(object obj, IEqualityComparer comp)
+        {
+            ConsumerState other = (ConsumerState)obj;
+            // The string == here is value equality, so two states are equal only when the names
+            // match and the channels are equal by F# generic equality.
+            if ((groupName == other.groupName))
+            {
+                FastFunc<Spread.SpreadMessage, Unit> c_ = channel;
+                FastFunc<Spread.SpreadMessage, Unit> otherChannel = other.channel;
+                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, c_, otherChannel);
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public bool Equals(ConsumerState obj)
+        {
+            if ((groupName == obj.groupName))
+            {
+                FastFunc<Spread.SpreadMessage, Unit> c_ = channel;
+                FastFunc<Spread.SpreadMessage, Unit> otherChannel = obj.channel;
+                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(c_, otherChannel);
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public sealed override bool Equals(object obj)
+        {
+            // Any object that is not a ConsumerState, including null, compares as not equal
+            // instead of throwing.
+            if (!LanguagePrimitives.IntrinsicFunctions.TypeTestGeneric<ConsumerState>(obj))
+            {
+                return false;
+            }
+            return Equals(LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<ConsumerState>(obj));
+        }
+    }
+
+    internal static Option<TState> handleMessage<TState>(TState state, Spread.RegularInbound msg)
+    {
+        switch (msg.TypeCode)
+        {
+            // Only type code 1 is printed. Every other type code is ignored, and the state is
+            // still returned so the loop keeps going.
+            case 1:
+                BinaryReader reader = new BinaryReader((Stream)(new MemoryStream(msg.Payload)), Encoding.ASCII);
+                // The payload must hold at least four bytes. It is read as a little-endian Int32,
+                // so the bytes 05 00 00 00 print as "name: 5". A shorter payload throws
+                // EndOfStreamException inside the agent.
+                int i = reader.ReadInt32();
+                PrintfFormat<FastFunc<string, FastFunc<int, Unit>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<string, int>> fmt = new PrintfFormat<FastFunc<string, FastFunc<int, Unit>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<string, int>>("%s: %d");
+                FastFunc<string, int>.InvokeFast<Unit>(Printf.fprintfn<FastFunc<string, FastFunc<int, Unit>>>(Console.Out, fmt), msg.SenderName, i);
+                break;
+        }
+        return new Option<TState>(state);
+    }
+
+    internal static Option<ConsumerState> processEvent(ConsumerState state, Spread.SpreadEvent msg)
+    {
+        if (msg is Spread.SpreadEvent._Connection)
+        {
+            Spread.SpreadEvent._Connection _connection = (Spread.SpreadEvent._Connection)msg;
+            string source_ = _connection.connection1;
+            FastFunc<Spread.SpreadMessage, Unit> channel_ = _connection.connection2;
+            // The console title shows the name the daemon assigned to this connection.
+            Console.Title = source_;
+            MemoryStream pstream_ = new MemoryStream();
+            BinaryWriter pwriter_ = new BinaryWriter((Stream)(pstream_), Encoding.ASCII);
+            pwriter_.Write(source_);
+            // Sends this client's name to the "Provider" group with type code 2 and Causal
+            // ordering, so the provider receives it in causal order relative to other messages.
+            // The payload is a BinaryWriter string, so it is a length prefix followed by the ASCII
+            // bytes.
+            channel_.Invoke(new Spread.SpreadMessage._Data(new Spread.RegularOutbound(new string[] { "Provider" }, Spread.MessageFlags.Causal, 2, pstream_.ToArray())));
+            return new Option<ConsumerState>(new ConsumerState(source_, channel_));
+        }
+        if (msg is Spread.SpreadEvent._Message)
+        {
+            Spread.SpreadEvent._Message _message = (Spread.SpreadEvent._Message)msg;
+            return handleMessage<ConsumerState>(state, _message.message1);
+        }
+        if (msg is Spread.SpreadEvent._Transition || msg is Spread.SpreadEvent._MembershipChange)
+        {
+            return new Option<ConsumerState>(state);
+        }
+        // Returning null (None) for any other event kind makes EventStep end the loop, so the
+        // agent stops processing events from then on.
+        return null;
+    }
+
+    internal static Async<Unit> ConsumeLoop(MailboxProcessor<Spread.SpreadEvent> inbox, ConsumerState state)
+    {
+        return ExtraTopLevelOperators.async.Delay<Unit>(new ReceiveStep(inbox, state));
+    }
+
+    internal static MailboxProcessor<Spread.SpreadEvent> startAgent(IPEndPoint endPoint)
+    {
+        // The agent is started before runClient, so events posted by the client always have a
+        // running mailbox to land in.
+        MailboxProcessor<Spread.SpreadEvent> events = MailboxProcessor<Spread.SpreadEvent>.Start((FastFunc<MailboxProcessor<Spread.SpreadEvent>, Async<Unit>>)new ConsumerStarter(), (Option<AsyncGroup>)null);
+        // Every SpreadEvent from the client is posted into the agent's queue. Messages are then
+        // handled one at a time, in arrival order, on the agent's loop.
+        Spread.runClient(endPoint, true, null, new EventForwarder(events));
+        return events;
+    }
+
+    [CompilationMapping(SourceConstructFlags.Value)]
+    internal static string[] CommandLineArgs
+    {
+        get
+        {
+            return Bootstrap.Launcher.commandLineArgs;
+        }
+    }
+
+    /// <summary>
+    /// Adapts the client's event callback to the agent by posting each event without waiting.
+    /// </summary>
+    internal class EventForwarder : FastFunc<Spread.SpreadEvent, Unit>
+    {
+        public MailboxProcessor<Spread.SpreadEvent> events;
+        internal EventForwarder(MailboxProcessor<Spread.SpreadEvent> events)
+        {
+            this.events = events;
+        }
+        public override Unit Invoke(Spread.SpreadEvent arg00)
+        {
+            events.Post(arg00);
+            return null;
+        }
+    }
+
+    [Serializable]
+    internal class ConsumerStarter : FastFunc<MailboxProcessor<Spread.SpreadEvent>, Async<Unit>>
+    {
+        internal ConsumerStarter()
+        {
+        }
+        public override Async<Unit> Invoke(MailboxProcessor<Spread.SpreadEvent> inbox)
+        {
+            // The initial state has an empty name and a channel that discards everything. It
+            // stands in until the Connection event supplies the real name and channel.
+            return Program.ConsumeLoop(inbox, new ConsumerState("", new NullChannel()));
+        }
+    }
+
+    [Serializable]
+    internal class NullChannel : FastFunc<Spread.SpreadMessage, Unit>
+    {
+        internal NullChannel()
+        {
+        }
+        public override Unit Invoke(Spread.SpreadMessage value)
+        {
+            return null;
+        }
+    }
+
+    internal class ReceiveStep : FastFunc<Unit, Async<Unit>>
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        public MailboxProcessor<Spread.SpreadEvent> inbox;
+        public ConsumerState state;
+        internal ReceiveStep(MailboxProcessor<Spread.SpreadEvent> inbox, ConsumerState state)
+        {
+            this.inbox = inbox;
+            this.state = state;
+        }
+        public override Async<Unit> Invoke(Unit unitVar)
+        {
+            // Waits with no timeout for the next event, then hands it to EventStep with the
+            // current state.
+            return ExtraTopLevelOperators.async.Bind<Spread.SpreadEvent, Unit>(inbox.Receive(null), new EventStep(inbox, state));
+        }
+    }
+
+    internal class EventStep : FastFunc<Spread.SpreadEvent, Async<Unit>>
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        public MailboxProcessor<Spread.SpreadEvent> inbox;
+        public ConsumerState state;
+        internal EventStep(MailboxProcessor<Spread.SpreadEvent> inbox, ConsumerState state)
+        {
+            this.inbox = inbox;
+            this.state = state;
+        }
+        public override Async<Unit> Invoke(Spread.SpreadEvent spreadEvent)
+        {
+            // A None result ends the receive loop. Some(state) carries the possibly replaced state
+            // into the next Receive.
+            Option<ConsumerState> matchValue = Program.processEvent(this.state, spreadEvent);
+            if (matchValue == null)
+            {
+                return ExtraTopLevelOperators.async.Zero();
+            }
+            else
+            {
+                ConsumerState st = matchValue.Value;
+                // The recursive ConsumeLoop is bound, not called directly, so each received
+                // message becomes a new async step. This keeps the loop from growing the stack one
+                // frame per message.
+                return ExtraTopLevelOperators.async.Bind<Unit, Unit>(Program.ConsumeLoop(this.inbox, st), new CompletionStep());
+            }
+        }
+    }
+
+    [Serializable]
+    internal class CompletionStep : FastFunc<Unit, Async<Unit>>
+    {
+        internal CompletionStep()
+        {
+        }
+        public override Async<Unit> Invoke(Unit result)
+        {
+            return ExtraTopLevelOperators.async.Return<Unit>(null);
+        }
+    }
+}
+
+namespace Bootstrap
+{
+    internal static class Launcher
+    {
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        internal static string[] commandLineArgs;
+
+        public static void Run()
+        {
+            commandLineArgs = Environment.GetCommandLineArgs();
+            // GetCommandLineArgs includes the program path at index 0, so a length of 3 means
+            // exactly an address and a port.
+            if (Program.CommandLineArgs != null && Program.CommandLineArgs.Length == 3)
+            {
+                string s3_ = Program.CommandLineArgs[2];
+                string s2_ = Program.CommandLineArgs[1];
+                // IPAddress.Parse throws on a malformed address. A non-numeric port fails in
+                // of_string before any connection is attempted.
+                IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(s2_), Microsoft.FSharp.Compatibility.Int32Module.of_string(s3_));
+                Program.startAgent(endPoint);
+                // The main thread blocks here while the agent runs in the background. Pressing
+                // Enter returns from Run.
+                Console.ReadLine();
+            }
+            else
+            {
+                PrintfFormat<Unit, TextWriter, Unit, Unit, Unit> fmt = new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Usage: FSpreadConsumer <idaddr> <port>");
+                Printf.fprintfn<Unit>(Console.Out, fmt);
+            }
+        }
+    }
+}
