@@ -134,7 +134,7 @@ public static class Program {
     if (transitionEvent != null) {
       Spread.TransitionMessage transition = transitionEvent.transition1;
       PrintfFormat<FastFunc<string, FastFunc<int, FastFunc<int, FastFunc<int, Unit>>>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<string, int, int, int>> format = new PrintfFormat<FastFunc<string, FastFunc<int, FastFunc<int, FastFunc<int, Unit>>>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<string, int, int, int>>("Transition for %s. (%d,%d,%d)");
-      Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<string, FastFunc<int, FastFunc<int, FastFunc<int, Unit>>>>>(Console.Out, format).Invoke(transition.group).Invoke(transition.transitionPayload.oldConfId).Invoke(transition.transitionPayload.newConfId).Invoke(transition.transitionPayload.transition);
+      Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<string, FastFunc<int, FastFunc<int, FastFunc<int, Unit>>>>>(Console.Out, format).Invoke(transition.Group).Invoke(transition.Gid.ProcessId).Invoke(transition.Gid.Timestamp).Invoke(transition.Gid.Index);
       return new Option<Program.agentState>(state);
     }
 
@@ -143,9 +143,9 @@ public static class Program {
       Spread.MembershipMessage membershipChange = membershipEvent.membershipChange1;
       PrintfFormat<Unit, TextWriter, Unit, Unit, Unit> format = new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Membership change.");
       Microsoft.FSharp.Text.Printf.fprintfn<Unit>(Console.Out, format);
-      int length = SeqModule.length<string>(membershipChange.members);
+      int length = SeqModule.length<string>(membershipChange.Members);
       PrintfFormat<FastFunc<string, FastFunc<int, Unit>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<string, int>> groupFormat = new PrintfFormat<FastFunc<string, FastFunc<int, Unit>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<string, int>>("  Group: %s has %d members.");
-      Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<string, FastFunc<int, Unit>>>(Console.Out, groupFormat).Invoke(membershipChange.group).Invoke(length);
+      Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<string, FastFunc<int, Unit>>>(Console.Out, groupFormat).Invoke(membershipChange.Group).Invoke(length);
       return new Option<Program.agentState>(state);
     }
 
@@ -162,11 +162,11 @@ public static class Program {
       Spread.RegularInbound t = messageEvent.message1;
       // Only inbound messages whose message field is zero are printed; others are still accepted
       // and keep the state unchanged.
-      if (t.message == 0) {
+      if (t.MessageType == 0) {
         PrintfFormat<FastFunc<int, FastFunc<string, FastFunc<string, Unit>>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<int, string, string>> format = new PrintfFormat<FastFunc<int, FastFunc<string, FastFunc<string, Unit>>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<int, string, string>>("Message: Received %d bytes from %s to %s ");
         // The destination groups are joined with single spaces, so a message to "a" and "b" prints
         // "to a b".
-        Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<int, FastFunc<string, FastFunc<string, Unit>>>>(Console.Out, format).Invoke(t.data.Length).Invoke(t.endpoint).Invoke(string.Join(" ", SeqModule.to_array<string>(t.groups)));
+        Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<int, FastFunc<string, FastFunc<string, Unit>>>>(Console.Out, format).Invoke(t.Data.Length).Invoke(t.Sender).Invoke(string.Join(" ", SeqModule.to_array<string>(t.Groups)));
       }
 
       return new Option<Program.agentState>(state);

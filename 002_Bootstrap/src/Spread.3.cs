@@ -57,7 +57,7 @@ public static partial class Spread
             }
             int groupsLength = numGroups * MAX_GROUP_NAME;
             return ExtraTopLevelOperators.@async.Bind<byte[], Unit>(
-                Microsoft.FSharp.Control.CommonExtensions.bik(stream, groupsLength),
+                Microsoft.FSharp.Control.CommonExtensions.AsyncRead(stream, groupsLength),
                 new PayloadReader(stream, callback, loop, header, endianMatch, serviceType, dataLength));
         }
     }
@@ -86,7 +86,7 @@ public static partial class Spread
         public override Async<Unit> Invoke(byte[] groups)
         {
             return ExtraTopLevelOperators.@async.Bind<byte[], Unit>(
-                Microsoft.FSharp.Control.CommonExtensions.bik(stream, dataLength),
+                Microsoft.FSharp.Control.CommonExtensions.AsyncRead(stream, dataLength),
                 new EventDispatcher(callback, loop, header, endianMatch, serviceType, groups));
         }
     }

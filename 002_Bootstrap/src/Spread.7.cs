@@ -163,7 +163,7 @@ public static partial class Spread
         {
             // Uses the F# equality comparer, so arrays and sequences hash by content. Equal
             // records then give equal hashes, which matches Equals.
-            return this.GetHashCode(LanguagePrimitives.FSharpEqualityComparer);
+            return this.GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
         }
 
         /// <summary>
@@ -202,6 +202,31 @@ public static partial class Spread
                 obj is RegularInbound
                 && this.Equals(((RegularInbound)obj));
         }
+    }
+
+    /// <summary>
+    /// The rest of RegularInbound.CompareTo once the senders are compared: a positive result
+    /// stands, a tie goes on through the fields in declaration order.
+    /// </summary>
+    internal static int bha(RegularInbound a, RegularInbound b, int num, Unit unitVar)
+    {
+        return Spread.bhb(LanguagePrimitives.FSharpComparer(), a, b, num, unitVar);
+    }
+
+    internal static int bhb(IComparer comp, RegularInbound a, RegularInbound b, int num, Unit unitVar)
+    {
+        if (num > 0)
+            return num;
+        num = HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<string>>(comp, a.GroupList, b.GroupList);
+        if (num != 0)
+            return num;
+        num = a.TypeCode.CompareTo(b.TypeCode);
+        if (num != 0)
+            return num;
+        num = HashCompare.GenericComparisonWithComparerIntrinsic<byte[]>(comp, a.Payload, b.Payload);
+        if (num != 0)
+            return num;
+        return a.EndianMatch.CompareTo(b.EndianMatch);
     }
 
     /// <summary>
@@ -262,7 +287,7 @@ public static partial class Spread
         /// </summary>
         public int CompareTo(RegularOutbound obj)
         {
-            int num = HashCompare.GenericComparisonWithComparerIntrinsic<string[]>(LanguagePrimitives.FSharpComparer, this.GroupNames, obj.GroupNames);
+            int num = HashCompare.GenericComparisonWithComparerIntrinsic<string[]>(LanguagePrimitives.FSharpComparer(), this.GroupNames, obj.GroupNames);
             int num1;
             if (num < 0)
                 num1 = num;
@@ -276,7 +301,7 @@ public static partial class Spread
                 num1 = num >= 0 ? (num <= 0 ? (this.TypeCode < obj.TypeCode ? -1 : (this.TypeCode > obj.TypeCode ? 1 : 0)) : num) : num;
             }
             // Only a tie on the first three fields reaches the payload comparison.
-            return num1 != 0 ? num1 : HashCompare.GenericComparisonWithComparerIntrinsic<byte[]>(LanguagePrimitives.FSharpComparer, this.Payload, obj.Payload);
+            return num1 != 0 ? num1 : HashCompare.GenericComparisonWithComparerIntrinsic<byte[]>(LanguagePrimitives.FSharpComparer(), this.Payload, obj.Payload);
         }
 
         public int CompareTo(object obj)
@@ -325,7 +350,7 @@ public static partial class Spread
         [DebuggerNonUserCode]
         public override int GetHashCode()
         {
-            return this.GetHashCode(LanguagePrimitives.FSharpEqualityComparer);
+            return this.GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
         }
 
         /// <summary>
@@ -408,7 +433,7 @@ public static partial class Spread
         public int CompareTo(ChangeSet obj)
         {
             int num;
-            IComparer comp = LanguagePrimitives.FSharpComparer;
+            IComparer comp = LanguagePrimitives.FSharpComparer();
             num = this.Gid.CompareTo(obj.Gid, comp);
             if (num < 0)
             {
@@ -422,7 +447,7 @@ public static partial class Spread
                 num = comp.Compare(this.IndexOfLocalGroup, obj.IndexOfLocalGroup);
             }
             // Reached only when gid and local index both compare equal.
-            return num < 0 ? num : (num > 0 ? num : LanguagePrimitives.FSharpComparer.Compare(this.GroupMembers, obj.GroupMembers));
+            return num < 0 ? num : (num > 0 ? num : LanguagePrimitives.FSharpComparer().Compare(this.GroupMembers, obj.GroupMembers));
         }
 
         public int CompareTo(object obj)
@@ -464,7 +489,7 @@ public static partial class Spread
         [DebuggerNonUserCode]
         public override int GetHashCode()
         {
-            return this.GetHashCode(LanguagePrimitives.FSharpEqualityComparer);
+            return this.GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
         }
 
         /// <summary>
@@ -542,7 +567,7 @@ public static partial class Spread
         public int CompareTo(GroupId obj)
         {
             int num;
-            IComparer comp = LanguagePrimitives.FSharpComparer;
+            IComparer comp = LanguagePrimitives.FSharpComparer();
             num = comp.Compare(this.ProcessId, obj.ProcessId);
             if (num < 0)
             {
@@ -555,7 +580,7 @@ public static partial class Spread
             else {
                 num = comp.Compare(this.Timestamp, obj.Timestamp);
             }
-            return num < 0 ? num : (num > 0 ? num : LanguagePrimitives.FSharpComparer.Compare(this.Index, obj.Index));
+            return num < 0 ? num : (num > 0 ? num : LanguagePrimitives.FSharpComparer().Compare(this.Index, obj.Index));
         }
 
         public int CompareTo(object obj)
@@ -603,7 +628,7 @@ public static partial class Spread
         [DebuggerNonUserCode]
         public override int GetHashCode()
         {
-            return this.GetHashCode(LanguagePrimitives.FSharpEqualityComparer);
+            return this.GetHashCode(LanguagePrimitives.FSharpEqualityComparer());
         }
 
         /// <summary>
@@ -688,5 +713,18 @@ public static partial class Spread
         Kill = 262144,
         Groups = 524288,
         Reject = 1048576,
+    }
+
+    /// <summary>
+    /// The message type codes that the providers and consumers exchange.
+    /// </summary>
+    [Serializable()]
+    [CompilationMapping(SourceConstructFlags.ObjectType)]
+    public enum MessageKind
+    {
+        LeaderInfo = 0,
+        ValueUpdate = 1,
+        AddSubscriber = 2,
+        RemoveSubscriber = 3,
     }
 }

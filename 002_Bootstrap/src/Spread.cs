@@ -105,6 +105,30 @@ public static partial class Spread {
     }
   }
 
+  internal static string parseGroup(byte[] buffer, int offset) {
+    // A name fills a fixed MAX_GROUP_NAME-byte slot and ends at its first NUL.
+    string name = Encoding.ASCII.GetString(buffer, offset, MAX_GROUP_NAME);
+    int end = name.IndexOf('\0');
+    return end < 0 ? name : name.Substring(0, end);
+  }
+
+  internal static GroupId parseGroupId(byte[] buffer, int offset, bool sameEndian) {
+    // Like the count fields in parseChangeset, the three ints are swapped in place.
+    if (!sameEndian) {
+      flipInt32(buffer, offset);
+      flipInt32(buffer, offset + 4);
+      flipInt32(buffer, offset + 8);
+    }
+    return new GroupId(BitConverter.ToInt32(buffer, offset), BitConverter.ToInt32(buffer, offset + 4), BitConverter.ToInt32(buffer, offset + 8));
+  }
+
+  internal static ushort parseMessageType(byte[] hdr, int offset, bool endianMatch) {
+    // The inverse of SerializeMessage: the type sits in bits 8..23, outside the endian marker.
+    if (!endianMatch)
+      flipInt32(hdr, offset);
+    return (ushort)((BitConverter.ToInt32(hdr, offset) & 16776960) >> 8);
+  }
+
   internal static string[] parseGroups(byte[] buffer, int offset, int numGroups) {
     // The upper bound allows one more name than whole 32-byte slots fit, so a count can pass this
     // check and still make parseGroup read past the buffer. Negative counts are rejected.
@@ -172,21 +196,21 @@ public static partial class Spread {
     // Disconnected report only the first name of the first change entry, so the body must hold at
     // least one entry with one group.
     if ((stype & MessageFlags.CausedByJoin) == MessageFlags.CausedByJoin)
-      return SpreadEvent.NewMembershipChange(new MembershipMessage(sender, 
+      return SpreadEvent.MembershipChange(new MembershipMessage(sender, 
         topGroups, 
-        MembershipReason.NewJoined(changeSet.MemberTable[0][0])));
+        MembershipReason.Joined(changeSet.MemberTable[0][0])));
     else if ((stype & MessageFlags.CausedByLeave) == MessageFlags.CausedByLeave)
-      return SpreadEvent.NewMembershipChange(new MembershipMessage(sender, 
+      return SpreadEvent.MembershipChange(new MembershipMessage(sender, 
         topGroups, 
-        MembershipReason.NewLeft(changeSet.MemberTable[0][0])));
+        MembershipReason.Left(changeSet.MemberTable[0][0])));
     else if ((stype & MessageFlags.CausedByDisconnect) == MessageFlags.CausedByDisconnect)
-      return SpreadEvent.NewMembershipChange(new MembershipMessage(sender, 
+      return SpreadEvent.MembershipChange(new MembershipMessage(sender, 
         topGroups, 
-        MembershipReason.NewDisconnected(changeSet.MemberTable[0][0])));
+        MembershipReason.Disconnected(changeSet.MemberTable[0][0])));
     else if ((stype & MessageFlags.CausedByNetwork) == MessageFlags.CausedByNetwork)
-      return SpreadEvent.NewMembershipChange(new MembershipMessage(sender, 
+      return SpreadEvent.MembershipChange(new MembershipMessage(sender, 
         topGroups, 
-        MembershipReason.NewPartition(changeSet)));
+        MembershipReason.Partition(changeSet)));
     else
       throw new FailureException("Not a valid regular membership message");
   }
@@ -197,7 +221,7 @@ public static partial class Spread {
     // else, because it is not 2, 3 or 4.
     if (!patternInput.IsChoice3Of4)
       if (patternInput.IsChoice4Of4) 
-        return SpreadEvent.NewSelfLeave(Spread.parseGroup(hdr, 4));
+        return SpreadEvent.SelfLeave(Spread.parseGroup(hdr, 4));
       else if (patternInput.IsChoice2Of4) 
         return Spread.BuildMembershipEvent(stype, endianMatch, hdr, groups, body, (Unit)null);
       else {
@@ -206,7 +230,7 @@ public static partial class Spread {
       string[] topGroups = Spread.parseGroups(groups, 0, nGroups);
       // Offset 40 is OFFSET_HINT, the header word where SerializeMessage writes the message type.
       ushort mtype = Spread.parseMessageType(hdr, 40, endianMatch);
-      return SpreadEvent.NewMessage(new RegularInbound(sender, 
+      return SpreadEvent.Message(new RegularInbound(sender, 
         topGroups, 
         mtype, 
         body, 
@@ -215,7 +239,7 @@ public static partial class Spread {
     else {
     string sender = Spread.parseGroup(hdr, 4);
     GroupId id = Spread.parseGroupId(body, 0, endianMatch);
-    return SpreadEvent.NewTransition(new TransitionMessage(sender, 
+    return SpreadEvent.Transition(new TransitionMessage(sender, 
         id));
     }
   }
@@ -297,7 +321,7 @@ public static partial class Spread {
       this.callback=callback;
     }
     public override Async<Unit> Invoke(Exception error) {
-      SpreadEvent event1 = SpreadEvent.NewDisconnection(new Option<Exception>(error));
+      SpreadEvent event1 = SpreadEvent.Disconnection(new Option<Exception>(error));
       callback.Invoke(event1);
       return ExtraTopLevelOperators.@async.Zero();
     }
@@ -337,7 +361,7 @@ public static partial class Spread {
     }
     public override Async<Unit> Invoke(string privateName) {
       FastFunc<SpreadMessage,Unit> sendChannel = Spread.runSend(privateName, stream);
-      SpreadEvent event1 = SpreadEvent.NewConnection(privateName, sendChannel);
+      SpreadEvent event1 = SpreadEvent.Connection(privateName, sendChannel);
       callback.Invoke(event1);
       // Once the connection event has been delivered, the finally step sends Kill to the send
       // mailbox whether the receive loop ends normally or throws.
@@ -352,7 +376,7 @@ public static partial class Spread {
       this.sendChannel=sendChannel;
     }
     public override Unit Invoke(Unit unitVar) {
-      return sendChannel.Invoke(SpreadMessage.uniq_Kill);
+      return sendChannel.Invoke(SpreadMessage.Kill);
     }
   }
 
@@ -376,7 +400,7 @@ public static partial class Spread {
     }
     public override Async<Unit> Invoke(Unit unitVar) {
       // A null Option here means a disconnection with no error.
-      SpreadEvent event1 = SpreadEvent.NewDisconnection((Option<Exception>)null);
+      SpreadEvent event1 = SpreadEvent.Disconnection((Option<Exception>)null);
       callback.Invoke(event1);
       return ExtraTopLevelOperators.@async.Zero();
     }

@@ -83,10 +83,10 @@ public static class Program
 
     internal static ProducerState handleMembership(ProducerState state, Spread.MembershipMessage change)
     {
-        Spread.MembershipReason._Joined joined = change.reason as Spread.MembershipReason._Joined;
+        Spread.MembershipReason._Joined joined = change.Reason as Spread.MembershipReason._Joined;
         // A join in which the member list holds only one name means that name is the only
         // provider, so it becomes leader without waiting for LeaderInfo.
-        if (joined != null && SeqModule.length<string>(change.members) == 1)
+        if (joined != null && SeqModule.length<string>(change.Members) == 1)
         {
             // We're the only member, set up default state
             return new ProducerState(state.GroupId, state.Sink, joined.joined1, state.Counter, state.Members, state.ProviderList);
@@ -105,16 +105,16 @@ public static class Program
             bw.Write(SetModule.count<string>(state.Members));
             SetModule.iter<string>(new WriteStringSink(bw), state.Members);
             state.Sink.Invoke(new Spread.SpreadMessage._Data(
-                new Spread.RegularOutbound(new string[] { joined.joined1 }, Spread.MessageFlags.Causal, (short)Spread.MessageKind.LeaderInfo, ms.ToArray())));
+                new Spread.RegularOutbound(new string[] { joined.joined1 }, Spread.MessageFlags.Causal, (ushort)Spread.MessageKind.LeaderInfo, ms.ToArray())));
             return state;
         }
         // If the current leader name is not among the members, including the empty name before any
         // leader is known, the first member in Spread's list becomes leader. Every member sees
         // that list in the same order, so they all choose the same leader.
-        if (noKnownLeader<string>(state.LeaderName, change.members))
+        if (noKnownLeader<string>(state.LeaderName, change.Members))
         {
             // Look deterministic yet random
-            return new ProducerState(state.GroupId, state.Sink, SeqModule.hd<string>(change.members), state.Counter, state.Members, state.ProviderList);
+            return new ProducerState(state.GroupId, state.Sink, SeqModule.hd<string>(change.Members), state.Counter, state.Members, state.ProviderList);
         }
         return state;
     }
@@ -143,19 +143,19 @@ public static class Program
             BinaryWriter bw = new BinaryWriter(ms, Encoding.ASCII);
             bw.Write(state.Counter);
             state.Sink.Invoke(new Spread.SpreadMessage._Data(
-                new Spread.RegularOutbound(subscribersToUse, Spread.MessageFlags.Causal, (short)Spread.MessageKind.ValueUpdate, ms.ToArray())));
+                new Spread.RegularOutbound(subscribersToUse, Spread.MessageFlags.Causal, (ushort)Spread.MessageKind.ValueUpdate, ms.ToArray())));
         }
         return subscribers;
     }
 
     internal static Option<ProducerState> handleMessage(ProducerState state, Spread.RegularInbound msg)
     {
-        switch ((Spread.MessageKind)msg.message_type)
+        switch ((Spread.MessageKind)msg.MessageType)
         {
             case Spread.MessageKind.LeaderInfo:
             {
-                string sender = msg.sender;
-                BinaryReader br = new BinaryReader(new MemoryStream(msg.Buffer), Encoding.ASCII);
+                string sender = msg.Sender;
+                BinaryReader br = new BinaryReader(new MemoryStream(msg.Data), Encoding.ASCII);
                 int value = br.ReadInt32();
                 int subscCount = br.ReadInt32();
                 // The count read from the stream decides how many strings are read. A count larger
@@ -174,7 +174,7 @@ public static class Program
                     // The counter is read as raw little-endian bytes. Both writers produce that
                     // layout: BinaryWriter.Write(int) in publish and BitConverter.GetBytes in the
                     // heartbeat.
-                    int value = BitConverter.ToInt32(msg.Buffer, 0);
+                    int value = BitConverter.ToInt32(msg.Data, 0);
                     string msgFormat = isLeader(state) ? "Leader" : "Replica";
                     Console.WriteLine("{0}: {1}", msgFormat, value);
                     ProducerState updated = new ProducerState(state.GroupId, state.Sink, state.LeaderName, value, state.Members, state.ProviderList);
@@ -187,7 +187,7 @@ public static class Program
             }
             case Spread.MessageKind.AddSubscriber:
             {
-                BinaryReader br = new BinaryReader(new MemoryStream(msg.Buffer), Encoding.ASCII);
+                BinaryReader br = new BinaryReader(new MemoryStream(msg.Data), Encoding.ASCII);
                 string subscriber = br.ReadString();
                 // publish returns the singleton it was given whether or not this provider's share
                 // included the new subscriber, so every provider adds the name to Members. Sending
@@ -197,7 +197,7 @@ public static class Program
             }
             case Spread.MessageKind.RemoveSubscriber:
             {
-                BinaryReader br = new BinaryReader(new MemoryStream(msg.Buffer), Encoding.ASCII);
+                BinaryReader br = new BinaryReader(new MemoryStream(msg.Data), Encoding.ASCII);
                 string subscriber = br.ReadString();
                 // Removing a name that is not in the set leaves the set unchanged.
                 return new Option<ProducerState>(new ProducerState(state.GroupId, state.Sink, state.LeaderName, state.Counter, state.Members.Remove(subscriber), state.ProviderList));
@@ -239,7 +239,7 @@ public static class Program
             ProducerState updated = handleMembership(state, change);
             // The provider list is always replaced with the current membership, whatever
             // handleMembership decided, so sharding follows every join and leave.
-            return new Option<ProducerState>(new ProducerState(updated.GroupId, updated.Sink, updated.LeaderName, updated.Counter, updated.Members, SeqModule.to_array<string>(change.members)));
+            return new Option<ProducerState>(new ProducerState(updated.GroupId, updated.Sink, updated.LeaderName, updated.Counter, updated.Members, SeqModule.to_array<string>(change.Members)));
         }
 
         return null;
@@ -351,7 +351,7 @@ public static class Program
             {
                 // Send the heartbeats (keeping our leader status)
                 state.Sink.Invoke(new Spread.SpreadMessage._Data(
-                    new Spread.RegularOutbound(new string[] { "Provider" }, Spread.MessageFlags.Causal, (short)Spread.MessageKind.ValueUpdate, BitConverter.GetBytes(state.Counter + 1))));
+                    new Spread.RegularOutbound(new string[] { "Provider" }, Spread.MessageFlags.Causal, (ushort)Spread.MessageKind.ValueUpdate, BitConverter.GetBytes(state.Counter + 1))));
                 // CompleteAfterTimeout and CompleteAfterEvent both just return unit; they only
                 // close the Bind around the recursive loop.
                 return ExtraTopLevelOperators.@async.Bind<Unit, Unit>(ReceiveLoop(inbox, state), new CompleteAfterTimeout());

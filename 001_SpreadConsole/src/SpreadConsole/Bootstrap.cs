@@ -22,6 +22,8 @@ namespace SpreadConsole
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static string[] CommandLineArgs;
 
+        public static void Main() { Run(); }
+
         public static void Run()
         {
             CommandLineArgs = System.Environment.GetCommandLineArgs();

@@ -365,6 +365,8 @@ namespace Bootstrap
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static string[] commandLineArgs;
 
+        public static void Main() { Run(); }
+
         public static void Run()
         {
             commandLineArgs = Environment.GetCommandLineArgs();
