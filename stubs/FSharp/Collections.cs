@@ -56,7 +56,7 @@ namespace Microsoft.FSharp.Collections
 
     /// <summary>An immutable set, kept in the order of the F# structural comparer.</summary>
     [Serializable]
-    public sealed class Set<T> : IEnumerable<T>, IComparable
+    public sealed class Set<T> : IEnumerable<T>
     {
         private readonly List<T> items;
 
@@ -101,22 +101,6 @@ namespace Microsoft.FSharp.Collections
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
-        }
-
-        public int CompareTo(object other)
-        {
-            return LanguagePrimitives.FSharpComparer().Compare(items.ToArray(), ((Set<T>)other).items.ToArray());
-        }
-
-        public override bool Equals(object other)
-        {
-            Set<T> set = other as Set<T>;
-            return set != null && LanguagePrimitives.FSharpEqualityComparer().Equals(items.ToArray(), set.items.ToArray());
-        }
-
-        public override int GetHashCode()
-        {
-            return LanguagePrimitives.FSharpEqualityComparer().GetHashCode(items.ToArray());
         }
     }
 

@@ -102,34 +102,23 @@ namespace Microsoft.FSharp.Core
     [Flags]
     public enum SourceConstructFlags
     {
-        None = 0,
         SumType = 1,
         RecordType = 2,
         ObjectType = 3,
         Field = 4,
-        Exception = 5,
-        Closure = 6,
         Module = 7,
         UnionCase = 8,
         Value = 9,
-        KindMask = 31,
         NonPublicRepresentation = 32,
     }
 
+    /// <summary>Marks what F# construct a member stands for; nothing reads it.</summary>
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public sealed class CompilationMappingAttribute : Attribute
     {
-        public CompilationMappingAttribute(SourceConstructFlags flags) : this(flags, 0, 0) { }
-        public CompilationMappingAttribute(SourceConstructFlags flags, int sequenceNumber) : this(flags, 0, sequenceNumber) { }
-        public CompilationMappingAttribute(SourceConstructFlags flags, int variantNumber, int sequenceNumber)
-        {
-            SourceConstructFlags = flags;
-            VariantNumber = variantNumber;
-            SequenceNumber = sequenceNumber;
-        }
-        public SourceConstructFlags SourceConstructFlags { get; private set; }
-        public int VariantNumber { get; private set; }
-        public int SequenceNumber { get; private set; }
+        public CompilationMappingAttribute(SourceConstructFlags flags) { }
+        public CompilationMappingAttribute(SourceConstructFlags flags, int sequenceNumber) { }
+        public CompilationMappingAttribute(SourceConstructFlags flags, int variantNumber, int sequenceNumber) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
