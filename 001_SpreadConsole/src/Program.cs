@@ -17,8 +17,9 @@ public static class Program {
   /// <summary>
   /// Parses one typed line and sends at most one kind of request through the current outbox. Words
   /// are split on single spaces. "j g" joins g, "l g" leaves g, "s g n" sends one n-byte message to
-  /// g, "b g n c" sends the same message c times, "d" disconnects and "k" stops. An unknown word or
-  /// a command missing arguments is ignored without output.
+  /// g, "b g n c" sends the same message c times, "d" disconnects and "k" stops. An unknown word, a
+  /// command missing arguments, and a size or count that is not a number or a negative size are
+  /// ignored without output.
   /// </summary>
   internal static void runCommand(Program.agentState state, string cmd) {
     // Splitting on the space character alone means two spaces in a row can produce empty words, so
@@ -46,10 +47,11 @@ public static class Program {
               FSharpList<string> sizeArgs = rest.Tail;
               if (!sizeArgs.IsEmpty) {
                 string group = rest.Head;
-                // The payload is n zero bytes; only its size matters. The number is parsed with
-                // of_string, so a value that is not a number throws here, inside the agent loop. A
-                // negative size cannot be used to create an array.
-                byte[] bytes = ArrayModule.create<byte>(Int32Module.of_string(sizeArgs.Head), 0);
+                // The payload is n zero bytes; only its size matters. A size that is not a number,
+                // or is negative, is ignored like a missing argument, so the agent loop goes on.
+                int size;
+                if (!int.TryParse(sizeArgs.Head, out size) || size < 0) return ;
+                byte[] bytes = ArrayModule.create<byte>(size, 0);
                 state.outbox.Invoke(new Spread.SpreadMessage._Data(new Spread.RegularOutbound(new string[] { group }, Spread.MessageFlags.Causal, 0, bytes)));
                 return ;
               }
@@ -62,13 +64,14 @@ public static class Program {
                   FSharpList<string> countArgs = sizeArgs.Tail;
                   if (!countArgs.IsEmpty) {
                     string group = rest.Head;
-                    byte[] bytes = ArrayModule.create<byte>(Int32Module.of_string(sizeArgs.Head), 0);
+                    int size, n;
+                    if (!int.TryParse(sizeArgs.Head, out size) || size < 0 || !int.TryParse(countArgs.Head, out n)) return ;
+                    byte[] bytes = ArrayModule.create<byte>(size, 0);
                     // One message object is built once and the same instance is posted c times.
                     // Its integer field is 1 here and 0 for "s"; as the received-message handler
                     // prints only messages whose field is 0, that value decides whether the
                     // receiving side prints these bulk messages.
                     Spread.SpreadMessage withMessage = new Spread.SpreadMessage._Data(new Spread.RegularOutbound(new string[] { group }, Spread.MessageFlags.Causal, 1, bytes));
-                    int n = Int32Module.of_string(countArgs.Head);
                     // With a count of zero or less the loop body never runs and nothing is sent.
                     for (int count = 1; count <= n; count++) {
                       state.outbox.Invoke(withMessage);
@@ -205,8 +208,8 @@ public static class Program {
   }
 
   /// <summary>
-  /// Reads console lines and posts each as a command until an empty line is read. Passes the first
-  /// line in as an argument; later lines come from Console.ReadLine.
+  /// Reads console lines and posts each as a command until an empty line or the end of input is
+  /// read. Passes the first line in as an argument; later lines come from Console.ReadLine.
   /// </summary>
   internal class ConsoleInputLoop : FastFunc<string, Unit> {
     public MailboxProcessor<Program.Input> Commands;
@@ -217,10 +220,9 @@ public static class Program {
 
     public override Unit Invoke(string input) {
       while (true) {
-        // An empty line turns into a "k" command, so ending input stops the daemon connection
-        // before this loop returns. A null from ReadLine at end of input is not equal to the empty
-        // string and would be posted as a command.
-        if (string.Equals(input, "")) {
+        // An empty line, or the null that ReadLine returns at end of input, turns into a "k"
+        // command, so ending input stops the daemon connection before this loop returns.
+        if (string.IsNullOrEmpty(input)) {
           Commands.Post(new Program.Input._Command("k"));
           return null;
         }

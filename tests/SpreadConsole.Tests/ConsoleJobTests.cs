@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Microsoft.FSharp.Control;
 using Xunit;
 
@@ -110,13 +111,17 @@ public class ConsoleJobTests
     }
 
     [Fact]
-    public void EmptyLineKillsTheConnection()
+    public void EmptyLineOrEndOfInputKillsTheConnection()
     {
         using (Harness h = new Harness())
         {
             string a;
             new Program.ConsoleInputLoop(Start(h, out a)).Invoke("");
             h.WaitFor("Disconnected.\n");
+            // At end of input ReadLine gives null; the loop must stop the connection and return.
+            MailboxProcessor<Program.Input> agent = Start(h, out a);
+            Assert.True(Task.Run(() => new Program.ConsoleInputLoop(agent).Invoke(null)).Wait(10000));
+            h.WaitFor("Disconnected.\n", 2);
         }
     }
 
@@ -130,6 +135,9 @@ public class ConsoleJobTests
             Type(agent, "s g");
             Type(agent, "j");
             Type(agent, "zzz");
+            // A bad number is ignored too, and the console goes on taking commands.
+            Type(agent, "s g many");
+            Type(agent, "b g 1 x");
             Type(agent, "s " + a + " 1");
             h.WaitFor("Received 1 bytes");
             Assert.Equal("Connected. Private group is " + a + ".\nMessage: Received 1 bytes from " + a + " to " + a + " \n", h.Output);

@@ -59,14 +59,12 @@ public class ConsoleRuleTests
     }
 
     [Fact]
-    public void RunCommandIgnoresMissingArgumentsButNotBadNumbers()
+    public void RunCommandIgnoresMissingArgumentsAndBadNumbers()
     {
-        foreach (string line in new[] { "", "j", "l", "s g", "b g 2", "b g 2 0", "x g" })
+        foreach (string line in new[] { "", "j", "l", "s g", "b g 2", "b g 2 0", "x g", "s g many", "s g -1", "b g -1 2", "b g 2 x" })
             Assert.Empty(Run(line));
         // Single spaces split the words, so a doubled space gives an empty group name.
         Assert.Equal(new[] { Spread.SpreadMessage.Join("") }, Run("j  g"));
-        Assert.Throws<FormatException>(() => Run("s g many"));
-        Assert.Throws<OverflowException>(() => Run("s g -1"));
     }
 
     [Fact]
