@@ -308,8 +308,9 @@ public static class Program {
     public override Async<Unit> Invoke(Program.Input input) {
       Program.Input._Event eventInput = input as Program.Input._Event;
       if (eventInput != null) {
-        // Each loop turn handles one input and then re-enters CreateAgentLoop with the next state,
-        // so the agent's state lives only in this recursion and never in a mutable field.
+        // Each loop turn handles one input and then returns CreateAgentLoop with the next state, so
+        // no turn waits on the next one, and the agent's state lives only in this recursion and
+        // never in a mutable field.
         Spread.SpreadEvent e = eventInput.event1;
         Option<Program.agentState> nextState = Program.processEvent(state, e);
         // A None from processEvent ends the agent: the returned Zero does not re-enter the loop,
@@ -320,7 +321,7 @@ public static class Program {
         }
 
         Program.agentState state_ = nextState._value;
-        return ExtraTopLevelOperators.@async.Bind<Unit, Unit>(Program.CreateAgentLoop(inbox, state_), new Program.EventContinuation());
+        return Program.CreateAgentLoop(inbox, state_);
       }
 
       // Input has only the Command and Event cases, so anything that is not an event is cast to a
@@ -330,7 +331,7 @@ public static class Program {
       // Commands never change the state; the loop continues with the same private group and
       // outbox.
       Program.runCommand(state, line);
-      return ExtraTopLevelOperators.@async.Bind<Unit, Unit>(Program.CreateAgentLoop(inbox, state), new Program.CommandContinuation());
+      return Program.CreateAgentLoop(inbox, state);
     }
   }
 

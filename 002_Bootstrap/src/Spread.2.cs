@@ -363,7 +363,7 @@ public static partial class Spread
       switch (groups.Length)
       {
         case 0:
-          return ExtraTopLevelOperators.async.Bind<Unit, Unit>(this.loop.Force(), new CompleteEmptyData());
+          return this.loop.Force();
 
         default:
           array = Spread.SerializeMessage(this.privateGroup, data.ServiceFlags, data.TypeCode, data.GroupNames, data.Payload);
@@ -429,7 +429,7 @@ public static partial class Spread
 
     public override Async<Unit> Invoke(Unit unitVar)
     {
-      return ExtraTopLevelOperators.async.Bind<Unit, Unit>(this.loop.Force(), new CompleteAfterLeave());
+      return this.loop.Force();
     }
   }
   [Serializable]
@@ -457,7 +457,7 @@ public static partial class Spread
 
     public override Async<Unit> Invoke(Unit unitVar)
     {
-      return ExtraTopLevelOperators.async.Bind<Unit, Unit>(this.loop.Force(), new CompleteAfterJoin());
+      return this.loop.Force();
     }
   }
   [Serializable]
@@ -497,7 +497,7 @@ public static partial class Spread
 
     public override Async<Unit> Invoke(Unit unitVar)
     {
-      return ExtraTopLevelOperators.async.Bind<Unit, Unit>(this.loop.Force(), new CompleteAfterSend());
+      return this.loop.Force();
     }
   }
   [Serializable]

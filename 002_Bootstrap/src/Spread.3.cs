@@ -113,7 +113,7 @@ public static partial class Spread
         public override Async<Unit> Invoke(byte[] data)
         {
             callback.Invoke(eventFromBuffer(serviceType, endianMatch, header, groups, data));
-            return ExtraTopLevelOperators.@async.Bind<Unit, Unit>(loop.Force(), new LoopTerminator());
+            return loop.Force();
         }
     }
 

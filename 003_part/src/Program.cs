@@ -352,9 +352,8 @@ public static class Program
                 // Send the heartbeats (keeping our leader status)
                 state.Sink.Invoke(new Spread.SpreadMessage._Data(
                     new Spread.RegularOutbound(new string[] { "Provider" }, Spread.MessageFlags.Causal, (ushort)Spread.MessageKind.ValueUpdate, BitConverter.GetBytes(state.Counter + 1))));
-                // CompleteAfterTimeout and CompleteAfterEvent both just return unit; they only
-                // close the Bind around the recursive loop.
-                return ExtraTopLevelOperators.@async.Bind<Unit, Unit>(ReceiveLoop(inbox, state), new CompleteAfterTimeout());
+                // The recursive loop is returned, not bound, so no step waits on the next one.
+                return ReceiveLoop(inbox, state);
             }
             Option<ProducerState> next = processEvent(state, input.Value);
             // processEvent returns null only for an event kind it does not recognise; the loop
@@ -363,7 +362,7 @@ public static class Program
             {
                 return ExtraTopLevelOperators.@async.Zero();
             }
-            return ExtraTopLevelOperators.@async.Bind<Unit, Unit>(ReceiveLoop(inbox, next.Value), new CompleteAfterEvent());
+            return ReceiveLoop(inbox, next.Value);
         }
     }
 

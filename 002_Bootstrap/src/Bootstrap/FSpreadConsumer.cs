@@ -337,10 +337,10 @@ public static class Program
             else
             {
                 ConsumerState st = matchValue.Value;
-                // The recursive ConsumeLoop is bound, not called directly, so each received
+                // The recursive ConsumeLoop is returned as this step's result, so each received
                 // message becomes a new async step. This keeps the loop from growing the stack one
-                // frame per message.
-                return ExtraTopLevelOperators.async.Bind<Unit, Unit>(Program.ConsumeLoop(this.inbox, st), new CompletionStep());
+                // frame per message, or the heap one waiting step per message.
+                return Program.ConsumeLoop(this.inbox, st);
             }
         }
     }
