@@ -158,27 +158,29 @@ public static partial class Spread {
     }
     int numChanges = BitConverter.ToInt32(buffer, offset + 12);
     int errors = BitConverter.ToInt32(buffer, offset + 16);
-    // This caps the count at one entry per 4 bytes. Each entry actually takes 36 bytes from
-    // offset+20, so a count within this cap can still run past the end of the buffer.
+    // This caps the count at one entry per 4 bytes. Each entry actually takes at least 4 bytes
+    // from offset+20, and 32 more for each name, so a count within this cap can still run past
+    // the end of the buffer.
     if (numChanges < 0 || numChanges > (buffer.Length - offset) / 4)
       throw new FailureException("Invalid change count");
     string[][] changes = new string[numChanges][];
     int last;
     int i = 0;
     last = numChanges - 1;
+    // The change entries start after a 20-byte prefix: 12 bytes read by parseGroupId, then the
+    // change count and the error word. Each entry is a 4-byte group count followed by that many
+    // 32-byte names, so each entry starts where the names of the one before it end.
+    int messOffset = offset + 20;
     if ((last >= i))
       {
         do {
-          // The change entries start after a 20-byte prefix: 12 bytes read by parseGroupId, then
-          // the change count and the error word. Each entry is a 4-byte group count followed by
-          // one 32-byte name, 36 bytes in all.
-          int messOffset = (int)((int)((int)(offset + 20) + (int)(i * 36)));
           // Each entry's group count is swapped in place before it is read, just like the prefix
           // fields.
           if (!sameEndian)
             flipInt32(buffer, messOffset);
           int numMessGroups = BitConverter.ToInt32(buffer, messOffset);
           changes[i] = Spread.parseGroups(buffer, (int)(messOffset + 4), numMessGroups);
+          messOffset = messOffset + 4 + numMessGroups * MAX_GROUP_NAME;
           i = i + 1;
         } while ((i != (last + 1)));
       }

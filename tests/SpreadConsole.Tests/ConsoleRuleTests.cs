@@ -132,9 +132,10 @@ public class ConsoleRuleTests
         Assert.Empty(Spread.parseGroups(names, 0, 0));
         Assert.Throws<FailureException>(() => Spread.parseGroups(names, 0, -1));
         Assert.Throws<FailureException>(() => Spread.parseGroups(names, 0, 4));
-        byte[] swapped = Ints(true, 1, 2, 3, 1, 5, 2).Concat(Names("#a#d", "#b#d")).ToArray();
+        // Each change entry holds its own count of names, so the second starts after the first's two.
+        byte[] swapped = Ints(true, 1, 2, 3, 2, 5, 2).Concat(Names("#a#d", "#b#d")).Concat(Ints(true, 1)).Concat(Names("#c#d")).ToArray();
         Spread.ChangeSet changes = Spread.parseChangeset(swapped, 0, false);
-        Assert.Equal(new Spread.ChangeSet(new Spread.GroupId(1, 2, 3), 5, new[] { new[] { "#a#d", "#b#d" } }), changes);
+        Assert.Equal(new Spread.ChangeSet(new Spread.GroupId(1, 2, 3), 5, new[] { new[] { "#a#d", "#b#d" }, new[] { "#c#d" } }), changes);
         Assert.Throws<FailureException>(() => Spread.parseChangeset(Ints(false, 1, 2, 3, 6, 0), 0, true));
         Assert.Throws<FailureException>(() => Spread.parseChangeset(Ints(false, 1, 2, 3, -1, 0), 0, true));
     }
