@@ -540,7 +540,7 @@ public static class Program {
     }
 
     public bool Equals(object obj, IEqualityComparer comp) {
-      Program.Input that = (Program.Input)obj;
+      Program.Input that = obj as Program.Input;
       if (this != null) {
         if (that != null) {
           int thisUnionTag;
@@ -769,7 +769,8 @@ public static class Program {
     }
 
     public bool Equals(object obj, IEqualityComparer comp) {
-      Program.agentState that = (Program.agentState)obj;
+      Program.agentState that = obj as Program.agentState;
+      if (that == null) return false;
       // Two states are equal only when both the group name and the outbox function compare equal.
       if (string.Equals(groupName, that.groupName)) {
         return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, outbox, that.outbox);

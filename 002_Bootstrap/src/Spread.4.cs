@@ -89,9 +89,8 @@ public static partial class Spread
 
     public bool Equals(object obj, System.Collections.IEqualityComparer comp)
     {
-      // obj must be a SpreadEvent or null; any other type fails this cast before any comparison
-      // runs.
-      SpreadEvent other = (SpreadEvent) obj;
+      // A null obj, or one that is not a SpreadEvent, is unequal.
+      SpreadEvent other = obj as SpreadEvent;
       if (this == null)
         return false;
       else if (other == null)

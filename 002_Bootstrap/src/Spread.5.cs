@@ -216,9 +216,9 @@ public static partial class Spread {
       return cg;
     }
     /// <summary>
-    /// A null argument gives false; a non-SpreadMessage argument throws from the cast.
+    /// A null or non-SpreadMessage argument gives false.
     /// </summary>
-    public bool Equals(object obj, IEqualityComparer comp) { SpreadMessage s0 = (SpreadMessage)obj; if (this != null) if (s0 != null) {
+    public bool Equals(object obj, IEqualityComparer comp) { SpreadMessage s0 = obj as SpreadMessage; if (this != null) if (s0 != null) {
       int ci, it;
       ci = tag(this);
       it = tag(s0);
@@ -526,7 +526,8 @@ public static partial class Spread {
     public bool Equals(object obj, IEqualityComparer comp) {
       MembershipMessage p1;
       bool dx, dz;
-      p1 = (MembershipMessage)obj;
+      p1 = obj as MembershipMessage;
+      if (p1 == null) return false;
       dx = string.Equals(this.groupName, p1.groupName);
       if (dx) {
         dz = LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<string>>(comp, this.memberNames, p1.memberNames);

@@ -361,12 +361,11 @@ public static partial class Spread
     }
 
     /// <summary>
-    /// Returns false for null or for a different case. A non-null obj of another type throws
-    /// InvalidCastException at the cast.
+    /// Returns false for null, for an obj of another type or for a different case.
     /// </summary>
     public bool Equals(object obj, IEqualityComparer comp)
     {
-      MembershipReason membershipReason = (MembershipReason)obj;
+      MembershipReason membershipReason = obj as MembershipReason;
       if (this != null)
       {
         if (membershipReason != null)

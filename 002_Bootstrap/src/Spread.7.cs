@@ -10,12 +10,14 @@ public static partial class Spread
     public sealed partial class TransitionMessage: Microsoft.FSharp.Core.IStructuralEquatable, IComparable, Microsoft.FSharp.Core.IStructuralComparable
     {
         /// <summary>
-        /// Throws InvalidCastException when obj is not a TransitionMessage. Tag2 is checked first,
-        /// so Origin is compared only when the tags match.
+        /// False when obj is not a TransitionMessage. Tag2 is checked first, so Origin is compared
+        /// only when the tags match.
         /// </summary>
         public bool Equals(object obj, IEqualityComparer comp)
         {
-            TransitionMessage c = (TransitionMessage)obj;
+            TransitionMessage c = obj as TransitionMessage;
+            if (c == null)
+                return false;
             if (String.Equals(this.Tag2, c.Tag2))
                 return this.Origin.Equals(c.Origin, comp);
             else
@@ -167,12 +169,14 @@ public static partial class Spread
         }
 
         /// <summary>
-        /// Throws InvalidCastException when obj is of another type. Fields are checked in
-        /// declaration order and the first mismatch returns false.
+        /// False when obj is of another type. Fields are checked in declaration order and the
+        /// first mismatch returns false.
         /// </summary>
         public bool Equals(object obj, IEqualityComparer comp)
         {
-            RegularInbound c = (RegularInbound)obj;
+            RegularInbound c = obj as RegularInbound;
+            if (c == null)
+                return false;
             if (!String.Equals(this.SenderName, c.SenderName))
                 return false;
             if (!HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<string>>(comp, this.GroupList, c.GroupList))
@@ -354,12 +358,13 @@ public static partial class Spread
         }
 
         /// <summary>
-        /// Throws InvalidCastException when obj is of another type. The group array is checked
-        /// first.
+        /// False when obj is of another type. The group array is checked first.
         /// </summary>
         public bool Equals(object obj, IEqualityComparer comp)
         {
-            RegularOutbound c = (RegularOutbound)obj;
+            RegularOutbound c = obj as RegularOutbound;
+            if (c == null)
+                return false;
             if (!HashCompare.GenericEqualityWithComparerIntrinsic<string[]>(comp, this.GroupNames, c.GroupNames))
                 return false;
             if (this.ServiceFlags != c.ServiceFlags)
@@ -497,7 +502,9 @@ public static partial class Spread
         /// </summary>
         public bool Equals(object obj, IEqualityComparer comp)
         {
-            ChangeSet c = (ChangeSet)obj;
+            ChangeSet c = obj as ChangeSet;
+            if (c == null)
+                return false;
             if (!this.Gid.Equals(c.Gid, comp))
                 return false;
             if (this.IndexOfLocalGroup != c.IndexOfLocalGroup)
@@ -632,12 +639,13 @@ public static partial class Spread
         }
 
         /// <summary>
-        /// Throws InvalidCastException when obj is not a GroupId. The comparer is not used because
-        /// all fields are ints.
+        /// False when obj is not a GroupId. The comparer is not used because all fields are ints.
         /// </summary>
         public bool Equals(object obj, IEqualityComparer comp)
         {
-            GroupId c = (GroupId)obj;
+            GroupId c = obj as GroupId;
+            if (c == null)
+                return false;
             if (this.ProcessId != c.ProcessId)
                 return false;
             if (this.Timestamp != c.Timestamp)

@@ -561,10 +561,9 @@ public static class Program
 
         public bool Equals(object obj, System.Collections.IEqualityComparer comp)
         {
-            // A non-ProducerState argument throws InvalidCastException here, unlike
-            // Equals(object), which returns false.
-            ProducerState other = (ProducerState)obj;
-            return string.Equals(GroupId, other.GroupId)
+            // A null or non-ProducerState argument returns false, as Equals(object) does.
+            ProducerState other = obj as ProducerState;
+            return other != null && string.Equals(GroupId, other.GroupId)
                 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, Sink, other.Sink)
                 && string.Equals(LeaderName, other.LeaderName)
                 && Counter == other.Counter

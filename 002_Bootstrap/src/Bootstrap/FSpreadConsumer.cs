@@ -136,7 +136,9 @@ public static class Program
 
         public bool Equals(object obj, IEqualityComparer comp)
         {
-            ConsumerState other = (ConsumerState)obj;
+            ConsumerState other = obj as ConsumerState;
+            if (other == null)
+                return false;
             // The string == here is value equality, so two states are equal only when the names
             // match and the channels are equal by F# generic equality.
             if ((groupName == other.groupName))

@@ -311,9 +311,8 @@ namespace Microsoft.FSharp.Control
         }
         public bool Equals(object obj, IEqualityComparer comp)
         {
-            // The cast throws InvalidCastException for a non-null argument of another type. A null
-            // argument returns false.
-            TaskResult<T> other = (TaskResult<T>)obj;
+            // A null argument, or one of another type, returns false.
+            TaskResult<T> other = obj as TaskResult<T>;
             if (this != null)
             {
                 if (other != null)
