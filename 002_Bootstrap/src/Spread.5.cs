@@ -61,46 +61,42 @@ public static partial class Spread {
     /// sorts before "a".
     /// </summary>
     public int CompareTo(SpreadMessage obj) { if (this != null) if (obj != null) {
-      int ci, it;
-      ci = tag(this);
-      it = tag(obj);
-      if (ci == it) {
+      int thisTag, otherTag;
+      thisTag = tag(this);
+      otherTag = tag(obj);
+      if (thisTag == otherTag) {
         SpreadMessage s = this;
         if (s is _Data) {
-          SpreadMessage._Data _dcolon;
-          _dcolon = (SpreadMessage._Data)this;
-          SpreadMessage._Data _suppk___;
-          _suppk___ = (SpreadMessage._Data)obj;
-          IComparer ct;
-          RegularOutbound p1, p2;
-          ct = LanguagePrimitives.FSharpComparer();
-          p1 = _dcolon.data1;
-          p2 = _suppk___.data1;
-          return p1.CompareTo((object)p2, ct);
+          SpreadMessage._Data thisData;
+          thisData = (SpreadMessage._Data)this;
+          SpreadMessage._Data otherData;
+          otherData = (SpreadMessage._Data)obj;
+          IComparer comparer;
+          RegularOutbound thisOutbound, otherOutbound;
+          comparer = LanguagePrimitives.FSharpComparer();
+          thisOutbound = thisData.data1;
+          otherOutbound = otherData.data1;
+          return thisOutbound.CompareTo((object)otherOutbound, comparer);
         }
         if (s is _Join) {
-          SpreadMessage._Join _odot;
-          _odot = (SpreadMessage._Join)this;
-          SpreadMessage._Join _sopgz;
-          _sopgz = (SpreadMessage._Join)obj;
-          IComparer dj;
-          string p3, p4;
-          dj = LanguagePrimitives.FSharpComparer();
-          p3 = _odot.join1;
-          p4 = _sopgz.join1;
-          return string.CompareOrdinal(p3, p4);
+          SpreadMessage._Join thisJoin;
+          thisJoin = (SpreadMessage._Join)this;
+          SpreadMessage._Join otherJoin;
+          otherJoin = (SpreadMessage._Join)obj;
+          string thisGroup, otherGroup;
+          thisGroup = thisJoin.join1;
+          otherGroup = otherJoin.join1;
+          return string.CompareOrdinal(thisGroup, otherGroup);
         }
         if (s is _Leave) {
-          SpreadMessage._Leave _rNuhq;
-          _rNuhq = (SpreadMessage._Leave)this;
-          SpreadMessage._Leave _sog35s;
-          _sog35s = (SpreadMessage._Leave)obj;
-          IComparer dk;
-          string p5, p6;
-          dk = LanguagePrimitives.FSharpComparer();
-          p5 = _rNuhq.leave1;
-          p6 = _sog35s.leave1;
-          return string.CompareOrdinal(p5, p6);
+          SpreadMessage._Leave thisLeave;
+          thisLeave = (SpreadMessage._Leave)this;
+          SpreadMessage._Leave otherLeave;
+          otherLeave = (SpreadMessage._Leave)obj;
+          string thisGroup, otherGroup;
+          thisGroup = thisLeave.leave1;
+          otherGroup = otherLeave.leave1;
+          return string.CompareOrdinal(thisGroup, otherGroup);
         }
         // Disconnect and Kill carry no fields, so two values of the same one of these cases always
         // compare equal.
@@ -109,7 +105,7 @@ public static partial class Spread {
         // Different cases order by tag alone, so the result lies in -4..4; for example Join
         // against Kill gives 1 - 4 = -3, and any Join sorts before any Leave whatever their group
         // names.
-        return ci - it;
+        return thisTag - otherTag;
       }
     } else {
       // The else binds to the inner test, so a null argument yields 1 and every non-null message
@@ -128,45 +124,45 @@ public static partial class Spread {
     /// Same ordering as the typed overload, but a Data payload is compared with the supplied
     /// comparer rather than the default F# one.
     /// </summary>
-    public int CompareTo(object obj, IComparer comp) { SpreadMessage s0 = (SpreadMessage)obj; if (this != null) if (s0 != null) {
-      int ci, it;
-      ci = tag(this);
-      it = tag(s0);
-      if (ci == it) {
+    public int CompareTo(object obj, IComparer comp) { SpreadMessage other = (SpreadMessage)obj; if (this != null) if (other != null) {
+      int thisTag, otherTag;
+      thisTag = tag(this);
+      otherTag = tag(other);
+      if (thisTag == otherTag) {
         SpreadMessage s = this;
         if (s is _Data) {
-          SpreadMessage._Data _dcolon;
-          _dcolon = (SpreadMessage._Data)this;
-          SpreadMessage._Data _suppk___;
-          _suppk___ = (SpreadMessage._Data)s0;
-          RegularOutbound p1, p2;
-          p1 = _dcolon.data1;
-          p2 = _suppk___.data1;
-          return p1.CompareTo((object)p2, comp);
+          SpreadMessage._Data thisData;
+          thisData = (SpreadMessage._Data)this;
+          SpreadMessage._Data otherData;
+          otherData = (SpreadMessage._Data)other;
+          RegularOutbound thisOutbound, otherOutbound;
+          thisOutbound = thisData.data1;
+          otherOutbound = otherData.data1;
+          return thisOutbound.CompareTo((object)otherOutbound, comp);
         }
         if (s is _Join) {
-          SpreadMessage._Join _odot;
-          _odot = (SpreadMessage._Join)this;
-          SpreadMessage._Join _sopgz;
-          _sopgz = (SpreadMessage._Join)s0;
-          string p3, p4;
-          p3 = _odot.join1;
-          p4 = _sopgz.join1;
-          return string.CompareOrdinal(p3, p4);
+          SpreadMessage._Join thisJoin;
+          thisJoin = (SpreadMessage._Join)this;
+          SpreadMessage._Join otherJoin;
+          otherJoin = (SpreadMessage._Join)other;
+          string thisGroup, otherGroup;
+          thisGroup = thisJoin.join1;
+          otherGroup = otherJoin.join1;
+          return string.CompareOrdinal(thisGroup, otherGroup);
         }
         if (s is _Leave) {
-          SpreadMessage._Leave _rNuhq;
-          _rNuhq = (SpreadMessage._Leave)this;
-          SpreadMessage._Leave _sog35s;
-          _sog35s = (SpreadMessage._Leave)s0;
-          string p5, p6;
-          p5 = _rNuhq.leave1;
-          p6 = _sog35s.leave1;
-          return string.CompareOrdinal(p5, p6);
+          SpreadMessage._Leave thisLeave;
+          thisLeave = (SpreadMessage._Leave)this;
+          SpreadMessage._Leave otherLeave;
+          otherLeave = (SpreadMessage._Leave)other;
+          string thisGroup, otherGroup;
+          thisGroup = thisLeave.leave1;
+          otherGroup = otherLeave.leave1;
+          return string.CompareOrdinal(thisGroup, otherGroup);
         }
         return 0;
       } else {
-        return ci - it;
+        return thisTag - otherTag;
       }
     } else {
       return 1;
@@ -180,79 +176,79 @@ public static partial class Spread {
     /// 64 and Leave adds 128 to -1640531527 plus the payload hash.
     /// </summary>
     public int GetHashCode(IEqualityComparer comp) {
-      int cg;
-      cg = 0;
+      int hash;
+      hash = 0;
       SpreadMessage s = this;
       if (s is _Data) {
-        SpreadMessage._Data _bMwy;
-        _bMwy = (SpreadMessage._Data)this;
-        cg = 0;
-        cg = -1640531527 + (_bMwy.data1.GetHashCode(comp) + ((cg << 6) + (cg >> 2)));
+        SpreadMessage._Data data;
+        data = (SpreadMessage._Data)this;
+        hash = 0;
+        hash = -1640531527 + (data.data1.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
       } else {
         if (s is _Join) {
-          SpreadMessage._Join _bMwz;
-          _bMwz = (SpreadMessage._Join)this;
-          cg = 1;
-          int _sop4a, cl;
-          _sop4a = -1640531527;
+          SpreadMessage._Join join;
+          join = (SpreadMessage._Join)this;
+          hash = 1;
+          int seed, groupHash;
+          seed = -1640531527;
           // A null group name hashes as 0, so Join(null) hashes to -1640531527 + 64.
-          cl = _bMwz.join1 == null ? 0 : _bMwz.join1.GetHashCode();
-          cg = _sop4a + (cl + ((cg << 6) + (cg >> 2)));
+          groupHash = join.join1 == null ? 0 : join.join1.GetHashCode();
+          hash = seed + (groupHash + ((hash << 6) + (hash >> 2)));
         } else {
           if (s is _Leave) {
-            SpreadMessage._Leave _bMwA;
-            _bMwA = (SpreadMessage._Leave)this;
-            cg = 2;
-            int _sop4k, cm;
-            _sop4k = -1640531527;
-            cm = _bMwA.leave1 == null ? 0 : _bMwA.leave1.GetHashCode();
-            cg = _sop4k + (cm + ((cg << 6) + (cg >> 2)));
+            SpreadMessage._Leave leave;
+            leave = (SpreadMessage._Leave)this;
+            hash = 2;
+            int seed, groupHash;
+            seed = -1640531527;
+            groupHash = leave.leave1 == null ? 0 : leave.leave1.GetHashCode();
+            hash = seed + (groupHash + ((hash << 6) + (hash >> 2)));
           } else {
             // Field-less cases hash to their tag alone: Disconnect is 3 and Kill is 4.
-            if (s is _Disconnect) { cg = 3; } else { if (s is _Kill) { cg = 4; } }
+            if (s is _Disconnect) { hash = 3; } else { if (s is _Kill) { hash = 4; } }
           }
         }
       }
-      return cg;
+      return hash;
     }
     /// <summary>
     /// A null or non-SpreadMessage argument gives false.
     /// </summary>
-    public bool Equals(object obj, IEqualityComparer comp) { SpreadMessage s0 = obj as SpreadMessage; if (this != null) if (s0 != null) {
-      int ci, it;
-      ci = tag(this);
-      it = tag(s0);
-      if (ci == it) {
+    public bool Equals(object obj, IEqualityComparer comp) { SpreadMessage other = obj as SpreadMessage; if (this != null) if (other != null) {
+      int thisTag, otherTag;
+      thisTag = tag(this);
+      otherTag = tag(other);
+      if (thisTag == otherTag) {
         SpreadMessage s = this;
         if (s is _Data) {
-          SpreadMessage._Data _dcolon;
-          _dcolon = (SpreadMessage._Data)this;
-          SpreadMessage._Data _suppk___;
-          _suppk___ = (SpreadMessage._Data)s0;
-          RegularOutbound p1, p2;
-          p1 = _dcolon.data1;
-          p2 = _suppk___.data1;
-          return p1.Equals((object)p2, comp);
+          SpreadMessage._Data thisData;
+          thisData = (SpreadMessage._Data)this;
+          SpreadMessage._Data otherData;
+          otherData = (SpreadMessage._Data)other;
+          RegularOutbound thisOutbound, otherOutbound;
+          thisOutbound = thisData.data1;
+          otherOutbound = otherData.data1;
+          return thisOutbound.Equals((object)otherOutbound, comp);
         }
         if (s is _Join) {
-          SpreadMessage._Join _odot;
-          _odot = (SpreadMessage._Join)this;
-          SpreadMessage._Join _sopgz;
-          _sopgz = (SpreadMessage._Join)s0;
-          string p3, p4;
-          p3 = _odot.join1;
-          p4 = _sopgz.join1;
-          return string.Equals(p3, p4);
+          SpreadMessage._Join thisJoin;
+          thisJoin = (SpreadMessage._Join)this;
+          SpreadMessage._Join otherJoin;
+          otherJoin = (SpreadMessage._Join)other;
+          string thisGroup, otherGroup;
+          thisGroup = thisJoin.join1;
+          otherGroup = otherJoin.join1;
+          return string.Equals(thisGroup, otherGroup);
         }
         if (s is _Leave) {
-          SpreadMessage._Leave _rNuhq;
-          _rNuhq = (SpreadMessage._Leave)this;
-          SpreadMessage._Leave _sog35s;
-          _sog35s = (SpreadMessage._Leave)s0;
-          string p5, p6;
-          p5 = _rNuhq.leave1;
-          p6 = _sog35s.leave1;
-          return string.Equals(p5, p6);
+          SpreadMessage._Leave thisLeave;
+          thisLeave = (SpreadMessage._Leave)this;
+          SpreadMessage._Leave otherLeave;
+          otherLeave = (SpreadMessage._Leave)other;
+          string thisGroup, otherGroup;
+          thisGroup = thisLeave.leave1;
+          otherGroup = otherLeave.leave1;
+          return string.Equals(thisGroup, otherGroup);
         }
         // Same-case Disconnect or Kill values are equal because they carry no data.
         return true;
@@ -269,40 +265,40 @@ public static partial class Spread {
     /// Strings match by ordinal equality, and two null group names count as equal.
     /// </summary>
     public bool Equals(SpreadMessage obj) { if (this != null) if (obj != null) {
-      int ci, it;
-      ci = tag(this);
-      it = tag(obj);
-      if (ci == it) {
+      int thisTag, otherTag;
+      thisTag = tag(this);
+      otherTag = tag(obj);
+      if (thisTag == otherTag) {
         SpreadMessage s = this;
         if (s is _Data) {
-          SpreadMessage._Data _dcolon;
-          _dcolon = (SpreadMessage._Data)this;
-          SpreadMessage._Data _suppk___;
-          _suppk___ = (SpreadMessage._Data)obj;
-          RegularOutbound p1, p2;
-          p1 = _dcolon.data1;
-          p2 = _suppk___.data1;
-          return p1.Equals(p2);
+          SpreadMessage._Data thisData;
+          thisData = (SpreadMessage._Data)this;
+          SpreadMessage._Data otherData;
+          otherData = (SpreadMessage._Data)obj;
+          RegularOutbound thisOutbound, otherOutbound;
+          thisOutbound = thisData.data1;
+          otherOutbound = otherData.data1;
+          return thisOutbound.Equals(otherOutbound);
         }
         if (s is _Join) {
-          SpreadMessage._Join _odot;
-          _odot = (SpreadMessage._Join)this;
-          SpreadMessage._Join _sopgz;
-          _sopgz = (SpreadMessage._Join)obj;
-          string p3, p4;
-          p3 = _odot.join1;
-          p4 = _sopgz.join1;
-          return string.Equals(p3, p4);
+          SpreadMessage._Join thisJoin;
+          thisJoin = (SpreadMessage._Join)this;
+          SpreadMessage._Join otherJoin;
+          otherJoin = (SpreadMessage._Join)obj;
+          string thisGroup, otherGroup;
+          thisGroup = thisJoin.join1;
+          otherGroup = otherJoin.join1;
+          return string.Equals(thisGroup, otherGroup);
         }
         if (s is _Leave) {
-          SpreadMessage._Leave _rNuhq;
-          _rNuhq = (SpreadMessage._Leave)this;
-          SpreadMessage._Leave _sog35s;
-          _sog35s = (SpreadMessage._Leave)obj;
-          string p5, p6;
-          p5 = _rNuhq.leave1;
-          p6 = _sog35s.leave1;
-          return string.Equals(p5, p6);
+          SpreadMessage._Leave thisLeave;
+          thisLeave = (SpreadMessage._Leave)this;
+          SpreadMessage._Leave otherLeave;
+          otherLeave = (SpreadMessage._Leave)obj;
+          string thisGroup, otherGroup;
+          thisGroup = thisLeave.leave1;
+          otherGroup = otherLeave.leave1;
+          return string.Equals(thisGroup, otherGroup);
         }
         return true;
       } else {
@@ -449,9 +445,8 @@ public static partial class Spread {
     /// three fields.
     /// </summary>
     public int CompareTo(MembershipMessage obj) {
-      IComparer dl;
+      IComparer comparer;
       int c, d;
-      dl = LanguagePrimitives.FSharpComparer();
       c = string.CompareOrdinal(this.groupName, obj.groupName);
       if (c < 0) {
         return c;
@@ -470,8 +465,8 @@ public static partial class Spread {
       return d;
       }
       else {
-      dl = LanguagePrimitives.FSharpComparer();
-      return this.reasonCode.CompareTo((object)obj.reasonCode, dl);
+      comparer = LanguagePrimitives.FSharpComparer();
+      return this.reasonCode.CompareTo((object)obj.reasonCode, comparer);
       }
       }
     }
@@ -482,21 +477,21 @@ public static partial class Spread {
     /// <summary>
     /// Same field order as the typed overload, but members and reason use the supplied comparer.
     /// </summary>
-    public int CompareTo(object obj, IComparer comp) { MembershipMessage o = (MembershipMessage)obj; int ds, dt;
-      ds = string.CompareOrdinal(this.groupName, o.groupName);
-      if (ds < 0) {
-        return ds;
+    public int CompareTo(object obj, IComparer comp) { MembershipMessage o = (MembershipMessage)obj; int groupOrder, membersOrder;
+      groupOrder = string.CompareOrdinal(this.groupName, o.groupName);
+      if (groupOrder < 0) {
+        return groupOrder;
       }
-      else if (ds > 0) {
-      return ds;
+      else if (groupOrder > 0) {
+      return groupOrder;
       }
       else {
-      dt = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<string>>(comp, this.memberNames, o.memberNames);
-      if (dt < 0) {
-        return dt;
+      membersOrder = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<IEnumerable<string>>(comp, this.memberNames, o.memberNames);
+      if (membersOrder < 0) {
+        return membersOrder;
       }
-      else if (dt > 0) {
-      return dt;
+      else if (membersOrder > 0) {
+      return membersOrder;
       }
       else {
       return this.reasonCode.CompareTo((object)o.reasonCode, comp);
@@ -507,32 +502,32 @@ public static partial class Spread {
     /// Mixes the fields in reverse order: reason, then members, then group. The first step starts
     /// from 0, so it is -1640531527 plus the reason hash with no mixing term.
     /// </summary>
-    public int GetHashCode(IEqualityComparer comp) { int bn; int dw;
-      bn = 0;
-      bn = -1640531527 + (this.reasonCode.GetHashCode(comp) + ((bn << 6) + (bn >> 2)));
-      bn = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<IEnumerable<string>>(comp, this.memberNames) + ((bn << 6) + (bn >> 2)));
-      int bn1;
-      dw = -1640531527;
+    public int GetHashCode(IEqualityComparer comp) { int hash; int seed;
+      hash = 0;
+      hash = -1640531527 + (this.reasonCode.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
+      hash = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<IEnumerable<string>>(comp, this.memberNames) + ((hash << 6) + (hash >> 2)));
+      int groupHash;
+      seed = -1640531527;
       // A null group contributes 0 to the hash, matching string.Equals treating two nulls as
       // equal.
-      bn1 = this.groupName == null ? 0 : this.groupName.GetHashCode();
-      bn = dw + (bn1 + ((bn << 6) + (bn >> 2)));
-      return bn;
+      groupHash = this.groupName == null ? 0 : this.groupName.GetHashCode();
+      hash = seed + (groupHash + ((hash << 6) + (hash >> 2)));
+      return hash;
     }
     /// <summary>
     /// Field order matches CompareTo, and the first mismatch stops the checks. The members and
     /// reason checks use the supplied comparer.
     /// </summary>
     public bool Equals(object obj, IEqualityComparer comp) {
-      MembershipMessage p1;
-      bool dx, dz;
-      p1 = obj as MembershipMessage;
-      if (p1 == null) return false;
-      dx = string.Equals(this.groupName, p1.groupName);
-      if (dx) {
-        dz = LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<string>>(comp, this.memberNames, p1.memberNames);
-        if (dz) {
-          return this.reasonCode.Equals((object)p1.reasonCode, comp);
+      MembershipMessage other;
+      bool sameGroup, sameMembers;
+      other = obj as MembershipMessage;
+      if (other == null) return false;
+      sameGroup = string.Equals(this.groupName, other.groupName);
+      if (sameGroup) {
+        sameMembers = LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<IEnumerable<string>>(comp, this.memberNames, other.memberNames);
+        if (sameMembers) {
+          return this.reasonCode.Equals((object)other.reasonCode, comp);
         }
         else {
         return false;
