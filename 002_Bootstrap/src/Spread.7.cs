@@ -106,7 +106,7 @@ public static partial class Spread
 
         /// <summary>
         /// Senders are ordered with ordinal comparison, which is culture-independent. A negative
-        /// result returns at once, and every other result, zero or positive, is passed on to bha.
+        /// result returns at once, and every other result, zero or positive, is passed on to CompareAfterSender.
         /// </summary>
         public int CompareTo(RegularInbound obj)
         {
@@ -116,7 +116,7 @@ public static partial class Spread
             if (num < 0)
                 x = num;
             else
-                x = Spread.bha(this, obj, num, null);
+                x = Spread.CompareAfterSender(this, obj, num, null);
             return x;
         }
 
@@ -126,7 +126,7 @@ public static partial class Spread
         }
 
         /// <summary>
-        /// Same shape as CompareTo(RegularInbound), but the supplied comparer goes to bhb.
+        /// Same shape as CompareTo(RegularInbound), but the supplied comparer goes to CompareAfterSender.
         /// </summary>
         public int CompareTo(object obj, IComparer comp)
         {
@@ -136,7 +136,7 @@ public static partial class Spread
             if (num < 0)
                 x = num;
             else
-                x = Spread.bhb(comp, this, b, num, null);
+                x = Spread.CompareAfterSender(comp, this, b, num, null);
             return x;
         }
 
@@ -212,12 +212,12 @@ public static partial class Spread
     /// The rest of RegularInbound.CompareTo once the senders are compared: a positive result
     /// stands, a tie goes on through the fields in declaration order.
     /// </summary>
-    internal static int bha(RegularInbound a, RegularInbound b, int num, Unit unitVar)
+    internal static int CompareAfterSender(RegularInbound a, RegularInbound b, int num, Unit unitVar)
     {
-        return Spread.bhb(LanguagePrimitives.FSharpComparer(), a, b, num, unitVar);
+        return Spread.CompareAfterSender(LanguagePrimitives.FSharpComparer(), a, b, num, unitVar);
     }
 
-    internal static int bhb(IComparer comp, RegularInbound a, RegularInbound b, int num, Unit unitVar)
+    internal static int CompareAfterSender(IComparer comp, RegularInbound a, RegularInbound b, int num, Unit unitVar)
     {
         if (num > 0)
             return num;
