@@ -56,27 +56,27 @@ public static class Program
 
         public int CompareTo(ConsumerState obj)
         {
-            int i_ = default(int);
-            IComparer dict = default(IComparer);
+            int order = default(int);
+            IComparer comparer = default(IComparer);
             // The ordering is ordinal on the group name first, and the channel is compared only
             // when the names are equal.
-            i_ = string.CompareOrdinal(groupName, obj.groupName);
-            if (i_ < 0)
+            order = string.CompareOrdinal(groupName, obj.groupName);
+            if (order < 0)
             {
-                return i_;
+                return order;
             }
             else
             {
-                if (i_ > 0)
+                if (order > 0)
                 {
-                    return i_;
+                    return order;
                 }
                 else
                 {
-                    dict = LanguagePrimitives.FSharpComparer();
-                    FastFunc<Spread.SpreadMessage, Unit> c_ = channel;
+                    comparer = LanguagePrimitives.FSharpComparer();
+                    FastFunc<Spread.SpreadMessage, Unit> thisChannel = channel;
                     FastFunc<Spread.SpreadMessage, Unit> otherChannel = obj.channel;
-                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(dict, c_, otherChannel);
+                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comparer, thisChannel, otherChannel);
                 }
             }
         }
@@ -91,35 +91,35 @@ public static class Program
         public int CompareTo(object obj, IComparer comp)
         {
             ConsumerState other = (ConsumerState)obj;
-            int i_ = string.CompareOrdinal(groupName, other.groupName);
-            if (i_ < 0)
+            int order = string.CompareOrdinal(groupName, other.groupName);
+            if (order < 0)
             {
-                return i_;
+                return order;
             }
             else
             {
-                if (i_ > 0)
+                if (order > 0)
                 {
-                    return i_;
+                    return order;
                 }
                 else
                 {
-                    FastFunc<Spread.SpreadMessage, Unit> c_ = channel;
+                    FastFunc<Spread.SpreadMessage, Unit> thisChannel = channel;
                     FastFunc<Spread.SpreadMessage, Unit> otherChannel = other.channel;
-                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, c_, otherChannel);
+                    return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, thisChannel, otherChannel);
                 }
             }
         }
 
         public int GetHashCode(IEqualityComparer comp)
         {
-            int n_ = 0;
+            int hash = 0;
             // Both fields are mixed in with the constant -1640531527 and shifts of the running
             // hash. The channel is hashed first, then the name. A null name contributes 0.
-            int hd_ = -1640531527;
+            int seed = -1640531527;
             FastFunc<Spread.SpreadMessage, Unit> binding = channel;
-            n_ = hd_ + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, binding) + ((n_ << 6) + (n_ >> 2)));
-            hd_ = -1640531527;
+            hash = seed + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, binding) + ((hash << 6) + (hash >> 2)));
+            seed = -1640531527;
             string nameBinding = groupName;
             int retval;
             if (nameBinding != null)
@@ -130,8 +130,8 @@ public static class Program
             {
                 retval = default(int);
             }
-            n_ = hd_ + (retval + ((n_ << 6) + (n_ >> 2)));
-            return n_;
+            hash = seed + (retval + ((hash << 6) + (hash >> 2)));
+            return hash;
         }
 
         public bool Equals(object obj, IEqualityComparer comp)
@@ -143,9 +143,9 @@ public static class Program
             // match and the channels are equal by F# generic equality.
             if ((groupName == other.groupName))
             {
-                FastFunc<Spread.SpreadMessage, Unit> c_ = channel;
+                FastFunc<Spread.SpreadMessage, Unit> thisChannel = channel;
                 FastFunc<Spread.SpreadMessage, Unit> otherChannel = other.channel;
-                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, c_, otherChannel);
+                return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, thisChannel, otherChannel);
             }
             else
             {
@@ -157,9 +157,9 @@ public static class Program
         {
             if ((groupName == obj.groupName))
             {
-                FastFunc<Spread.SpreadMessage, Unit> c_ = channel;
+                FastFunc<Spread.SpreadMessage, Unit> thisChannel = channel;
                 FastFunc<Spread.SpreadMessage, Unit> otherChannel = obj.channel;
-                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(c_, otherChannel);
+                return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(thisChannel, otherChannel);
             }
             else
             {
@@ -185,8 +185,8 @@ public static class Program
         {
             // Only type code 1 is printed. Every other type code is ignored, and the state is
             // still returned so the loop keeps going.
-            case 1:
-                BinaryReader reader = new BinaryReader((Stream)(new MemoryStream(msg.Payload)), Encoding.ASCII);
+            case (ushort)Spread.MessageKind.ValueUpdate:
+                BinaryReader reader = new BinaryReader(new MemoryStream(msg.Payload), Encoding.ASCII);
                 // The payload must hold at least four bytes. It is read as a little-endian Int32,
                 // so the bytes 05 00 00 00 print as "name: 5". A shorter payload throws
                 // EndOfStreamException inside the agent.
@@ -203,19 +203,19 @@ public static class Program
         if (msg is Spread.SpreadEvent._Connection)
         {
             Spread.SpreadEvent._Connection _connection = (Spread.SpreadEvent._Connection)msg;
-            string source_ = _connection.connection1;
-            FastFunc<Spread.SpreadMessage, Unit> channel_ = _connection.connection2;
+            string privateName = _connection.connection1;
+            FastFunc<Spread.SpreadMessage, Unit> channel = _connection.connection2;
             // The console title shows the name the daemon assigned to this connection.
-            Console.Title = source_;
-            MemoryStream pstream_ = new MemoryStream();
-            BinaryWriter pwriter_ = new BinaryWriter((Stream)(pstream_), Encoding.ASCII);
-            pwriter_.Write(source_);
+            Console.Title = privateName;
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(stream, Encoding.ASCII);
+            writer.Write(privateName);
             // Sends this client's name to the "Provider" group with type code 2 and Causal
             // ordering, so the provider receives it in causal order relative to other messages.
             // The payload is a BinaryWriter string, so it is a length prefix followed by the ASCII
             // bytes.
-            channel_.Invoke(new Spread.SpreadMessage._Data(new Spread.RegularOutbound(new string[] { "Provider" }, Spread.MessageFlags.Causal, 2, pstream_.ToArray())));
-            return new Option<ConsumerState>(new ConsumerState(source_, channel_));
+            channel.Invoke(new Spread.SpreadMessage._Data(new Spread.RegularOutbound(new string[] { "Provider" }, Spread.MessageFlags.Causal, (ushort)Spread.MessageKind.AddSubscriber, stream.ToArray())));
+            return new Option<ConsumerState>(new ConsumerState(privateName, channel));
         }
         if (msg is Spread.SpreadEvent._Message)
         {
@@ -266,9 +266,9 @@ public static class Program
         {
             this.events = events;
         }
-        public override Unit Invoke(Spread.SpreadEvent arg00)
+        public override Unit Invoke(Spread.SpreadEvent spreadEvent)
         {
-            events.Post(arg00);
+            events.Post(spreadEvent);
             return null;
         }
     }
@@ -376,11 +376,11 @@ namespace Bootstrap
             // exactly an address and a port.
             if (Program.CommandLineArgs != null && Program.CommandLineArgs.Length == 3)
             {
-                string s3_ = Program.CommandLineArgs[2];
-                string s2_ = Program.CommandLineArgs[1];
+                string port = Program.CommandLineArgs[2];
+                string address = Program.CommandLineArgs[1];
                 // IPAddress.Parse throws on a malformed address. A non-numeric port fails in
                 // of_string before any connection is attempted.
-                IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(s2_), Microsoft.FSharp.Compatibility.Int32Module.of_string(s3_));
+                IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(address), Microsoft.FSharp.Compatibility.Int32Module.of_string(port));
                 Program.startAgent(endPoint);
                 // The main thread blocks here while the agent runs in the background. Pressing
                 // Enter returns from Run.
