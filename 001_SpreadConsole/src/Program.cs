@@ -214,8 +214,8 @@ public static class Program {
   internal class ConsoleInputLoop : FastFunc<string, Unit> {
     public MailboxProcessor<Program.Input> Commands;
 
-    internal ConsoleInputLoop(MailboxProcessor<Program.Input> cmds) {
-      this.Commands = cmds;
+    internal ConsoleInputLoop(MailboxProcessor<Program.Input> commands) {
+      this.Commands = commands;
     }
 
     public override Unit Invoke(string input) {
@@ -320,8 +320,7 @@ public static class Program {
           return ExtraTopLevelOperators.@async.Zero();
         }
 
-        Program.agentState state_ = nextState._value;
-        return Program.CreateAgentLoop(inbox, state_);
+        return Program.CreateAgentLoop(inbox, nextState._value);
       }
 
       // Input has only the Command and Event cases, so anything that is not an event is cast to a
@@ -758,14 +757,13 @@ public static class Program {
       // The outbox is hashed first and the group name is mixed in after, so swapping the order
       // changes every hash value.
       tag = seed + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, channel) + ((tag << 6) + (tag >> 2)));
-      int seed2 = -1640531527;
       string group = groupName;
       int groupHash;
       if (group == null)
         groupHash = 0;
       else
         groupHash = group.GetHashCode();
-      return seed2 + (groupHash + ((tag << 6) + (tag >> 2)));
+      return seed + (groupHash + ((tag << 6) + (tag >> 2)));
     }
 
     public bool Equals(object obj, IEqualityComparer comp) {

@@ -123,10 +123,10 @@ public static partial class Spread
     {
       // Packs the three version bytes as major*10000 + minor*100 + patch, so bytes 3, 1, 0 give
       // 30100, the lowest accepted value; each byte above 99 would spill into the next field.
-      int num = 10000 * (int)versionBytes[0] + 100 * (int)versionBytes[1] + (int)versionBytes[2];
+      int version = 10000 * versionBytes[0] + 100 * versionBytes[1] + versionBytes[2];
       // Anything below 30100 aborts the connect with a failure, so the stream is never handed back
       // for an older daemon.
-      if (num < 30100)
+      if (version < 30100)
       {
         throw new FailureException("Old spread version not supported.");
       }
@@ -227,12 +227,12 @@ public static partial class Spread
     {
       // The loop body refers to itself through a lazy value, so the lazy is built after the body
       // object and then stored back into it before being forced.
-      MailboxLoop func = null;
-      Microsoft.FSharp.Control.Lazy<Async<Unit>> value_ = null;
-      func = new MailboxLoop(this.thisGroup, this.stream, this.privateGroup, inbox, value_);
-      value_ = Microsoft.FSharp.Control.Lazy<Async<Unit>>.Create(func);
-      func.loop = value_;
-      return value_.Force();
+      MailboxLoop loopBody = null;
+      Microsoft.FSharp.Control.Lazy<Async<Unit>> loop = null;
+      loopBody = new MailboxLoop(this.thisGroup, this.stream, this.privateGroup, inbox, loop);
+      loop = Microsoft.FSharp.Control.Lazy<Async<Unit>>.Create(loopBody);
+      loopBody.loop = loop;
+      return loop.Force();
     }
   }
   /// <summary>
