@@ -9,15 +9,13 @@ public static partial class Spread
 {
     internal partial class HeaderHandler : FastFunc<byte[], Async<Unit>>
     {
-        const int EndianType = unchecked((int)0x80000080);
-
         public override Async<Unit> Invoke(byte[] header)
         {
-            bool endianMatch = (BitConverter.ToInt32(header, 0) & EndianType) == EndianType;
+            bool endianMatch = (BitConverter.ToInt32(header, OFFSET_TYPE) & ENDIAN_TYPE) == ENDIAN_TYPE;
             AsyncBuilder builder = ExtraTopLevelOperators.@async;
             if (!endianMatch)
             {
-                flipInt32(header, 0);
+                flipInt32(header, OFFSET_TYPE);
                 flipInt32(header, OFFSET_NUM_GROUPS);
                 flipInt32(header, OFFSET_DATA_LEN);
             }
@@ -44,7 +42,7 @@ public static partial class Spread
 
         public override Async<Unit> Invoke(Unit unitVar)
         {
-            MessageFlags serviceType = (MessageFlags)BitConverter.ToInt32(header, 0);
+            MessageFlags serviceType = (MessageFlags)BitConverter.ToInt32(header, OFFSET_TYPE);
             int numGroups = BitConverter.ToInt32(header, OFFSET_NUM_GROUPS);
             int dataLength = BitConverter.ToInt32(header, OFFSET_DATA_LEN);
             if (numGroups < 0 || numGroups > int.MaxValue / MAX_GROUP_NAME)

@@ -188,10 +188,10 @@ public static partial class Spread {
   }
 
   internal static SpreadEvent BuildMembershipEvent(MessageFlags stype, bool endianMatch, byte[] hdr, byte[] groups, byte[] body, Unit unitVar) {
-    string sender = Spread.parseGroup(hdr, 4);
+    string sender = Spread.parseGroup(hdr, OFFSET_SENDER);
     // This reads the group count as stored, with no byte swap, so it is correct only when the
     // caller has already put the header in host order.
-    int nGroups = BitConverter.ToInt32(hdr, 36);
+    int nGroups = BitConverter.ToInt32(hdr, OFFSET_NUM_GROUPS);
     string[] topGroups = Spread.parseGroups(groups, 0, nGroups);
     ChangeSet changeSet = Spread.parseChangeset(body, 0, endianMatch);
     // The causes are tested in this order, and the first set bit wins. Joined, Left and
@@ -223,15 +223,15 @@ public static partial class Spread {
     // else, because it is not 2, 3 or 4.
     if (!patternInput.IsChoice3Of4)
       if (patternInput.IsChoice4Of4) 
-        return SpreadEvent.SelfLeave(Spread.parseGroup(hdr, 4));
+        return SpreadEvent.SelfLeave(Spread.parseGroup(hdr, OFFSET_SENDER));
       else if (patternInput.IsChoice2Of4) 
         return Spread.BuildMembershipEvent(stype, endianMatch, hdr, groups, body, (Unit)null);
       else {
-      string sender = Spread.parseGroup(hdr, 4);
-      int nGroups = BitConverter.ToInt32(hdr, 36);
+      string sender = Spread.parseGroup(hdr, OFFSET_SENDER);
+      int nGroups = BitConverter.ToInt32(hdr, OFFSET_NUM_GROUPS);
       string[] topGroups = Spread.parseGroups(groups, 0, nGroups);
-      // Offset 40 is OFFSET_HINT, the header word where SerializeMessage writes the message type.
-      ushort mtype = Spread.parseMessageType(hdr, 40, endianMatch);
+      // OFFSET_HINT is the header word where SerializeMessage writes the message type.
+      ushort mtype = Spread.parseMessageType(hdr, OFFSET_HINT, endianMatch);
       return SpreadEvent.Message(new RegularInbound(sender, 
         topGroups, 
         mtype, 
@@ -239,7 +239,7 @@ public static partial class Spread {
         endianMatch));
       }
     else {
-    string sender = Spread.parseGroup(hdr, 4);
+    string sender = Spread.parseGroup(hdr, OFFSET_SENDER);
     GroupId id = Spread.parseGroupId(body, 0, endianMatch);
     return SpreadEvent.Transition(new TransitionMessage(sender, 
         id));
@@ -253,8 +253,7 @@ public static partial class Spread {
     // Force runs; otherwise the loop would see the default value.
     loop = Microsoft.FSharp.Control.Lazy<Async<Unit>>.Create(receiveLoop);
     ((ReceiveLoop)receiveLoop).loop = loop;
-    Async<Unit> readInt = loop.Force();
-    return readInt;
+    return loop.Force();
   }
 
   internal static byte[] SerializeMessage(byte[] privateGroup, MessageFlags serviceType, ushort messageType, string[] groups, byte[] data) {
@@ -466,11 +465,10 @@ public static partial class Spread {
     public override Async<SocketStream> Invoke(Unit unitVar) {
       SocketStream stream = new SocketStream(socket);
       MemoryStream ms = new MemoryStream();
-      // The handshake starts with the protocol version bytes 4.0.0, matching the SPREAD_*_VERSION
-      // constants, followed by the group-membership flag.
-      ms.WriteByte(4);
-      ms.WriteByte(0);
-      ms.WriteByte(0);
+      // The handshake starts with the protocol version bytes, followed by the group-membership flag.
+      ms.WriteByte(SPREAD_MAJOR_VERSION);
+      ms.WriteByte(SPREAD_MINOR_VERSION);
+      ms.WriteByte(SPREAD_PATCH_VERSION);
       ms.WriteByte(groupMembership ? (byte)1 : (byte)0);
       Async<Unit> nameWritten;
       if (name == null) {
