@@ -200,9 +200,8 @@ public static class Program {
   }
 
   [CompilationMapping(SourceConstructFlags.Value)]
-  internal static string[] ConfiguredGroups {
+  internal static string[] CommandLineArgs {
     get {
-      // The groups are the process command-line arguments.
       return SpreadConsole.Bootstrap.CommandLineArgs;
     }
   }

@@ -32,7 +32,7 @@ public static class Program
         {
             return result;
         }
-        result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Set<string>>(LanguagePrimitives.FSharpComparer(), left.Members, right.Members);
+        result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Set<string>>(LanguagePrimitives.FSharpComparer(), left.SubscriberNames, right.SubscriberNames);
         if (result != 0)
         {
             return result;
@@ -61,7 +61,7 @@ public static class Program
         {
             return result;
         }
-        result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Set<string>>(comp, left.Members, right.Members);
+        result = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Set<string>>(comp, left.SubscriberNames, right.SubscriberNames);
         if (result != 0)
         {
             return result;
@@ -73,12 +73,12 @@ public static class Program
     {
         // The empty name means no leader is known yet. That check comes before the comparison, so
         // a state whose group name is also empty is not taken as leader.
-        return !string.Equals(s.LeaderName, "") && string.Equals(s.LeaderName, s.GroupId);
+        return !string.Equals(s.LeaderName, "") && string.Equals(s.LeaderName, s.PrivateGroup);
     }
 
-    public static bool noKnownLeader<T>(T ldr, IEnumerable<T> mbrs)
+    public static bool noKnownLeader<T>(T leader, IEnumerable<T> members)
     {
-        return !SeqModule.exists<T>(new MemberMatcher<T>(ldr), mbrs);
+        return !SeqModule.exists<T>(new MemberMatcher<T>(leader), members);
     }
 
     internal static ProducerState handleMembership(ProducerState state, Spread.MembershipMessage change)
@@ -89,7 +89,7 @@ public static class Program
         if (joined != null && SeqModule.length<string>(change.Members) == 1)
         {
             // We're the only member, set up default state
-            return new ProducerState(state.GroupId, state.Sink, joined.joined1, state.Counter, state.Members, state.ProviderList);
+            return new ProducerState(state.PrivateGroup, state.Sink, joined.joined1, state.Counter, state.SubscriberNames, state.ProviderList);
         }
         // Only the leader answers a join. It sends the counter, then the subscriber count, then
         // each name, in the order handleMessage's LeaderInfo case reads them back.
@@ -102,8 +102,8 @@ public static class Program
             // we could avoid this by using the obj parameter of
             // the RegularOuboundMessage
             bw.Write(state.Counter);
-            bw.Write(SetModule.count<string>(state.Members));
-            SetModule.iter<string>(new WriteStringSink(bw), state.Members);
+            bw.Write(SetModule.count<string>(state.SubscriberNames));
+            SetModule.iter<string>(new WriteStringSink(bw), state.SubscriberNames);
             state.Sink.Invoke(new Spread.SpreadMessage._Data(
                 new Spread.RegularOutbound(new string[] { joined.joined1 }, Spread.MessageFlags.Causal, (ushort)Spread.MessageKind.LeaderInfo, ms.ToArray())));
             return state;
@@ -114,7 +114,7 @@ public static class Program
         if (noKnownLeader<string>(state.LeaderName, change.Members))
         {
             // Look deterministic yet random
-            return new ProducerState(state.GroupId, state.Sink, SeqModule.hd<string>(change.Members), state.Counter, state.Members, state.ProviderList);
+            return new ProducerState(state.PrivateGroup, state.Sink, SeqModule.hd<string>(change.Members), state.Counter, state.SubscriberNames, state.ProviderList);
         }
         return state;
     }
@@ -128,7 +128,7 @@ public static class Program
         int providerCount = state.ProviderList.Length;
         // The index is -1 when our group name is not in the provider list; no subscriber can then
         // match, because Math.Abs never gives -1.
-        int index = Array.IndexOf<string>(state.ProviderList, state.GroupId);
+        int index = Array.IndexOf<string>(state.ProviderList, state.PrivateGroup);
         // Every provider must see the same provider list in the same order, or two providers can
         // serve the same subscriber or none at all. The list is rebuilt from each membership
         // change in the order Spread reports it.
@@ -164,7 +164,7 @@ public static class Program
                 Console.WriteLine("Leader is {0}, state is {1} ({2} subscribers)", sender, value, subscCount);
                 // LeaderInfo replaces our counter and subscriber set wholesale, and the sender
                 // becomes our leader.
-                return new Option<ProducerState>(new ProducerState(state.GroupId, state.Sink, sender, value, subscribers, state.ProviderList));
+                return new Option<ProducerState>(new ProducerState(state.PrivateGroup, state.Sink, sender, value, subscribers, state.ProviderList));
             }
             case Spread.MessageKind.ValueUpdate:
             {
@@ -175,12 +175,12 @@ public static class Program
                     // layout: BinaryWriter.Write(int) in publish and BitConverter.GetBytes in the
                     // heartbeat.
                     int value = BitConverter.ToInt32(msg.Data, 0);
-                    string msgFormat = isLeader(state) ? "Leader" : "Replica";
-                    Console.WriteLine("{0}: {1}", msgFormat, value);
-                    ProducerState updated = new ProducerState(state.GroupId, state.Sink, state.LeaderName, value, state.Members, state.ProviderList);
+                    string role = isLeader(state) ? "Leader" : "Replica";
+                    Console.WriteLine("{0}: {1}", role, value);
+                    ProducerState updated = new ProducerState(state.PrivateGroup, state.Sink, state.LeaderName, value, state.SubscriberNames, state.ProviderList);
                     // The new value goes only to this provider's share of the subscribers;
                     // publish's return value is not used here.
-                    publish<Set<string>>(updated, state.Members);
+                    publish<Set<string>>(updated, state.SubscriberNames);
                     return new Option<ProducerState>(updated);
                 }
                 return new Option<ProducerState>(state);
@@ -190,17 +190,17 @@ public static class Program
                 BinaryReader br = new BinaryReader(new MemoryStream(msg.Data), Encoding.ASCII);
                 string subscriber = br.ReadString();
                 // publish returns the singleton it was given whether or not this provider's share
-                // included the new subscriber, so every provider adds the name to Members. Sending
-                // the current counter happens only on the provider that owns the subscriber.
+                // included the new subscriber, so every provider adds the name to its subscribers.
+                // Sending the current counter happens only on the provider that owns the subscriber.
                 Set<string> added = publish<Set<string>>(state, SetModule.singleton<string>(subscriber));
-                return new Option<ProducerState>(new ProducerState(state.GroupId, state.Sink, state.LeaderName, state.Counter, state.Members + added, state.ProviderList));
+                return new Option<ProducerState>(new ProducerState(state.PrivateGroup, state.Sink, state.LeaderName, state.Counter, state.SubscriberNames + added, state.ProviderList));
             }
             case Spread.MessageKind.RemoveSubscriber:
             {
                 BinaryReader br = new BinaryReader(new MemoryStream(msg.Data), Encoding.ASCII);
                 string subscriber = br.ReadString();
                 // Removing a name that is not in the set leaves the set unchanged.
-                return new Option<ProducerState>(new ProducerState(state.GroupId, state.Sink, state.LeaderName, state.Counter, state.Members.Remove(subscriber), state.ProviderList));
+                return new Option<ProducerState>(new ProducerState(state.PrivateGroup, state.Sink, state.LeaderName, state.Counter, state.SubscriberNames.Remove(subscriber), state.ProviderList));
             }
             default:
                 return new Option<ProducerState>(state);
@@ -224,7 +224,7 @@ public static class Program
             // Joining Provider has to happen after the channel is known. Before that the state
             // holds a NullSink that discards everything.
             channel.Invoke(new Spread.SpreadMessage._Join("Provider"));
-            return new Option<ProducerState>(new ProducerState(groupName, channel, state.LeaderName, state.Counter, state.Members, state.ProviderList));
+            return new Option<ProducerState>(new ProducerState(groupName, channel, state.LeaderName, state.Counter, state.SubscriberNames, state.ProviderList));
         }
 
         if (msg is Spread.SpreadEvent._Transition)
@@ -239,7 +239,7 @@ public static class Program
             ProducerState updated = handleMembership(state, change);
             // The provider list is always replaced with the current membership, whatever
             // handleMembership decided, so sharding follows every join and leave.
-            return new Option<ProducerState>(new ProducerState(updated.GroupId, updated.Sink, updated.LeaderName, updated.Counter, updated.Members, SeqModule.to_array<string>(change.Members)));
+            return new Option<ProducerState>(new ProducerState(updated.PrivateGroup, updated.Sink, updated.LeaderName, updated.Counter, updated.SubscriberNames, SeqModule.to_array<string>(change.Members)));
         }
 
         return null;
@@ -262,7 +262,7 @@ public static class Program
         return events;
     }
 
-    internal static string[] DefaultProviders
+    internal static string[] CommandLineArgs
     {
         get
         {
@@ -460,16 +460,16 @@ public static class Program
     [Serializable]
     public sealed class ProducerState : Microsoft.FSharp.Core.IStructuralEquatable, IComparable, Microsoft.FSharp.Core.IStructuralComparable
     {
-        internal string GroupId;
+        internal string PrivateGroup;
         internal FastFunc<Spread.SpreadMessage, Unit> Sink;
         internal string LeaderName;
         internal int Counter;
-        internal Set<string> Members;
+        internal Set<string> SubscriberNames;
         internal string[] ProviderList;
 
         public string GroupName
         {
-            get { return GroupId; }
+            get { return PrivateGroup; }
         }
 
         public FastFunc<Spread.SpreadMessage, Unit> Channel
@@ -489,7 +489,7 @@ public static class Program
 
         public Set<string> Subscribers
         {
-            get { return Members; }
+            get { return SubscriberNames; }
         }
 
         public string[] Providers
@@ -499,11 +499,11 @@ public static class Program
 
         public ProducerState(string groupName, FastFunc<Spread.SpreadMessage, Unit> channel, string leader, int value, Set<string> subscribers, string[] providers)
         {
-            GroupId = groupName;
+            PrivateGroup = groupName;
             Sink = channel;
             LeaderName = leader;
             Counter = value;
-            Members = subscribers;
+            SubscriberNames = subscribers;
             ProviderList = providers;
         }
 
@@ -514,7 +514,7 @@ public static class Program
 
         public int CompareTo(ProducerState obj)
         {
-            int result = string.CompareOrdinal(GroupId, obj.GroupId);
+            int result = string.CompareOrdinal(PrivateGroup, obj.PrivateGroup);
             if (result != 0)
             {
                 return result;
@@ -530,7 +530,7 @@ public static class Program
         public int CompareTo(object obj, System.Collections.IComparer comp)
         {
             ProducerState other = (ProducerState)obj;
-            int result = string.CompareOrdinal(GroupId, other.GroupId);
+            int result = string.CompareOrdinal(PrivateGroup, other.PrivateGroup);
             if (result != 0)
             {
                 return result;
@@ -544,11 +544,11 @@ public static class Program
             // Fields are hashed in reverse declaration order; Equals only needs equal states to
             // hash equally, not any particular order.
             hash = CombineHash(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<string[]>(comp, ProviderList));
-            hash = CombineHash(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Set<string>>(comp, Members));
+            hash = CombineHash(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Set<string>>(comp, SubscriberNames));
             hash = CombineHash(hash, Counter);
             hash = CombineHash(hash, LeaderName != null ? LeaderName.GetHashCode() : 0);
             hash = CombineHash(hash, LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, Sink));
-            hash = CombineHash(hash, GroupId != null ? GroupId.GetHashCode() : 0);
+            hash = CombineHash(hash, PrivateGroup != null ? PrivateGroup.GetHashCode() : 0);
             return hash;
         }
 
@@ -563,21 +563,21 @@ public static class Program
         {
             // A null or non-ProducerState argument returns false, as Equals(object) does.
             ProducerState other = obj as ProducerState;
-            return other != null && string.Equals(GroupId, other.GroupId)
+            return other != null && string.Equals(PrivateGroup, other.PrivateGroup)
                 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(comp, Sink, other.Sink)
                 && string.Equals(LeaderName, other.LeaderName)
                 && Counter == other.Counter
-                && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Set<string>>(comp, Members, other.Members)
+                && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Set<string>>(comp, SubscriberNames, other.SubscriberNames)
                 && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<string[]>(comp, ProviderList, other.ProviderList);
         }
 
         public bool Equals(ProducerState obj)
         {
-            return string.Equals(GroupId, obj.GroupId)
+            return string.Equals(PrivateGroup, obj.PrivateGroup)
                 && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FastFunc<Spread.SpreadMessage, Unit>>(Sink, obj.Sink)
                 && string.Equals(LeaderName, obj.LeaderName)
                 && Counter == obj.Counter
-                && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Set<string>>(Members, obj.Members)
+                && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Set<string>>(SubscriberNames, obj.SubscriberNames)
                 && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<string[]>(ProviderList, obj.ProviderList);
         }
 

@@ -28,7 +28,7 @@ namespace SpreadConsole
         {
             CommandLineArgs = System.Environment.GetCommandLineArgs();
 
-            System.String[] argv = Program.ConfiguredGroups;
+            System.String[] argv = Program.CommandLineArgs;
             // Exactly three entries are required, and index 0 is never read; address and port come
             // from entries 1 and 2. With any other count, or with null, only the usage line is
             // printed.

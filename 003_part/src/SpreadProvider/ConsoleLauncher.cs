@@ -18,9 +18,9 @@ namespace SpreadProvider
         {
             CommandLineArgs = Environment.GetCommandLineArgs();
             // Index 0 is the program path, so a length of 3 means exactly an address and a port.
-            if (Program.DefaultProviders != null && Program.DefaultProviders.Length == 3)
+            if (Program.CommandLineArgs != null && Program.CommandLineArgs.Length == 3)
             {
-                IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(Program.DefaultProviders[1]), Microsoft.FSharp.Compatibility.Int32Module.of_string(Program.DefaultProviders[2]));
+                IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(Program.CommandLineArgs[1]), Microsoft.FSharp.Compatibility.Int32Module.of_string(Program.CommandLineArgs[2]));
                 Program.startAgent(endPoint);
                 // The agent runs in the background; pressing Enter stops this provider.
                 Console.ReadLine();
