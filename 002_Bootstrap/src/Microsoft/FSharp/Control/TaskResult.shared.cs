@@ -145,9 +145,9 @@ namespace Microsoft.FSharp.Control
                 return 1;
             }
 
-            int num = this.Tag;
-            int num2 = obj.Tag;
-            if (num == num2)
+            int thisTag = this.Tag;
+            int otherTag = obj.Tag;
+            if (thisTag == otherTag)
             {
                 TaskResult<T> self = this;
                 TaskResult<T>._TaskOk _TaskOk;
@@ -183,15 +183,14 @@ namespace Microsoft.FSharp.Control
 
             // Different cases order by tag alone: Ok < Exn < Cancelled. Ok against Cancelled gives
             // 0 - 2 = -2, so callers should test only the sign.
-            return num - num2;
+            return thisTag - otherTag;
         }
 
         public int CompareTo(object obj)
         {
             // A non-null argument of another type throws InvalidCastException here. A null
             // argument reaches the typed overload and yields 1.
-            TaskResult<T> obj2 = (TaskResult<T>)obj;
-            return this.CompareTo(obj2);
+            return this.CompareTo((TaskResult<T>)obj);
         }
 
         public int CompareTo(object obj, IComparer comp)
@@ -237,18 +236,16 @@ namespace Microsoft.FSharp.Control
                         {
                             // Uses the caller's comparer for the payload. The one-argument
                             // overload always uses the default F# comparer instead.
-                            IComparer comp2 = comp;
                             T _TaskOk = ((TaskResult<T>._TaskOk)this).taskOk1;
                             T _TaskOk2 = ((TaskResult<T>._TaskOk)other).taskOk1;
-                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comp2, _TaskOk, _TaskOk2);
+                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<T>(comp, _TaskOk, _TaskOk2);
                         }
 
                         if (self is TaskResult<T>._TaskExn)
                         {
-                            IComparer comp3 = comp;
                             Exception taskExn = ((TaskResult<T>._TaskExn)this).taskExn1;
                             Exception taskExn2 = ((TaskResult<T>._TaskExn)other).taskExn1;
-                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Exception>(comp3, taskExn, taskExn2);
+                            return LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Exception>(comp, taskExn, taskExn2);
                         }
 
                         if (self is TaskResult<T>._TaskCancelled)
@@ -279,10 +276,9 @@ namespace Microsoft.FSharp.Control
                 result = 0;
                 // Every case returns this fixed seed plus its payload hash plus (tag << 6) + (tag
                 // >> 2). The arithmetic is unchecked and wraps on overflow rather than throwing.
-                int num = -1640531527;
-                IEqualityComparer comp2 = comp;
+                int seed = -1640531527;
                 T taskOk1 = _TaskOk.taskOk1;
-                return num + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<T>(comp2, taskOk1) + ((result << 6) + (result >> 2)));
+                return seed + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<T>(comp, taskOk1) + ((result << 6) + (result >> 2)));
             }
 
             TaskResult<T>._TaskExn _TaskExn = self as TaskResult<T>._TaskExn;
@@ -302,9 +298,9 @@ namespace Microsoft.FSharp.Control
                 // For tag 2 the extra term is 128. A null message hashes as 0, so Cancelled(null)
                 // hashes to the seed plus 128.
                 result = 2;
-                int num = -1640531527;
+                int seed = -1640531527;
                 string taskCancelled1 = _TaskCancelled2.taskCancelled1;
-                return num + ((taskCancelled1 != null ? taskCancelled1.GetHashCode() : 0) + ((result << 6) + (result >> 2)));
+                return seed + ((taskCancelled1 != null ? taskCancelled1.GetHashCode() : 0) + ((result << 6) + (result >> 2)));
             }
 
             return result;
@@ -350,20 +346,18 @@ namespace Microsoft.FSharp.Control
                         TaskResult<T> self = this;
                         if (self is TaskResult<T>._TaskOk)
                         {
-                            IEqualityComparer comp2 = comp;
                             T _TaskOk = ((TaskResult<T>._TaskOk)this).taskOk1;
                             T _TaskOk2 = ((TaskResult<T>._TaskOk)other).taskOk1;
                             // Payload equality goes through the caller's comparer. The typed
                             // Equals below uses F#'s default generic equality instead.
-                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comp2, _TaskOk, _TaskOk2);
+                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<T>(comp, _TaskOk, _TaskOk2);
                         }
 
                         if (self is TaskResult<T>._TaskExn)
                         {
-                            IEqualityComparer comp3 = comp;
                             Exception taskExn = ((TaskResult<T>._TaskExn)this).taskExn1;
                             Exception taskExn2 = ((TaskResult<T>._TaskExn)other).taskExn1;
-                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Exception>(comp3, taskExn, taskExn2);
+                            return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Exception>(comp, taskExn, taskExn2);
                         }
 
                         if (self is TaskResult<T>._TaskCancelled)
