@@ -183,9 +183,9 @@ public static partial class Spread
         if (obj != null)
         {
           // Same case numbering as Tag. Keep these expressions in step with it.
-          int num = (this is MembershipReason._Partition) ? 3 : ((!(this is MembershipReason._Disconnected)) ? ((!(this is MembershipReason._Left)) ? 0 : 1) : 2);
-          int num2 = (obj is MembershipReason._Partition) ? 3 : ((!(obj is MembershipReason._Disconnected)) ? ((!(obj is MembershipReason._Left)) ? 0 : 1) : 2);
-          if (num == num2)
+          int thisTag = (this is MembershipReason._Partition) ? 3 : ((!(this is MembershipReason._Disconnected)) ? ((!(this is MembershipReason._Left)) ? 0 : 1) : 2);
+          int otherTag = (obj is MembershipReason._Partition) ? 3 : ((!(obj is MembershipReason._Disconnected)) ? ((!(obj is MembershipReason._Left)) ? 0 : 1) : 2);
+          if (thisTag == otherTag)
           {
             MembershipReason membershipReason = this;
             if (membershipReason is MembershipReason._Left)
@@ -219,7 +219,7 @@ public static partial class Spread
           }
           // No overflow is possible here, since both values lie in 0..3. Example: Left (1) against
           // Partition (3) gives -2.
-          return num - num2;
+          return thisTag - otherTag;
         }
         return 1;
       }
@@ -245,9 +245,9 @@ public static partial class Spread
       {
         if (membershipReason != null)
         {
-          int num = (this is MembershipReason._Partition) ? 3 : ((!(this is MembershipReason._Disconnected)) ? ((!(this is MembershipReason._Left)) ? 0 : 1) : 2);
-          int num2 = (membershipReason is MembershipReason._Partition) ? 3 : ((!(membershipReason is MembershipReason._Disconnected)) ? ((!(membershipReason is MembershipReason._Left)) ? 0 : 1) : 2);
-          if (num == num2)
+          int thisTag = (this is MembershipReason._Partition) ? 3 : ((!(this is MembershipReason._Disconnected)) ? ((!(this is MembershipReason._Left)) ? 0 : 1) : 2);
+          int otherTag = (membershipReason is MembershipReason._Partition) ? 3 : ((!(membershipReason is MembershipReason._Disconnected)) ? ((!(membershipReason is MembershipReason._Left)) ? 0 : 1) : 2);
+          if (thisTag == otherTag)
           {
             MembershipReason membershipReason2 = this;
             if (membershipReason2 is MembershipReason._Left)
@@ -274,7 +274,7 @@ public static partial class Spread
             MembershipReason._Joined joined2 = (MembershipReason._Joined)membershipReason;
             return string.CompareOrdinal(joined.joined1, joined2.joined1);
           }
-          return num - num2;
+          return thisTag - otherTag;
         }
         return 1;
       }
@@ -370,9 +370,9 @@ public static partial class Spread
       {
         if (membershipReason != null)
         {
-          int num = (this is MembershipReason._Partition) ? 3 : ((!(this is MembershipReason._Disconnected)) ? ((!(this is MembershipReason._Left)) ? 0 : 1) : 2);
-          int num2 = (membershipReason is MembershipReason._Partition) ? 3 : ((!(membershipReason is MembershipReason._Disconnected)) ? ((!(membershipReason is MembershipReason._Left)) ? 0 : 1) : 2);
-          if (num == num2)
+          int thisTag = (this is MembershipReason._Partition) ? 3 : ((!(this is MembershipReason._Disconnected)) ? ((!(this is MembershipReason._Left)) ? 0 : 1) : 2);
+          int otherTag = (membershipReason is MembershipReason._Partition) ? 3 : ((!(membershipReason is MembershipReason._Disconnected)) ? ((!(membershipReason is MembershipReason._Left)) ? 0 : 1) : 2);
+          if (thisTag == otherTag)
           {
             MembershipReason membershipReason2 = this;
             if (membershipReason2 is MembershipReason._Left)
@@ -418,9 +418,9 @@ public static partial class Spread
       {
         if (obj != null)
         {
-          int num = (this is MembershipReason._Partition) ? 3 : ((!(this is MembershipReason._Disconnected)) ? ((!(this is MembershipReason._Left)) ? 0 : 1) : 2);
-          int num2 = (obj is MembershipReason._Partition) ? 3 : ((!(obj is MembershipReason._Disconnected)) ? ((!(obj is MembershipReason._Left)) ? 0 : 1) : 2);
-          if (num == num2)
+          int thisTag = (this is MembershipReason._Partition) ? 3 : ((!(this is MembershipReason._Disconnected)) ? ((!(this is MembershipReason._Left)) ? 0 : 1) : 2);
+          int otherTag = (obj is MembershipReason._Partition) ? 3 : ((!(obj is MembershipReason._Disconnected)) ? ((!(obj is MembershipReason._Left)) ? 0 : 1) : 2);
+          if (thisTag == otherTag)
           {
             MembershipReason membershipReason = this;
             if (membershipReason is MembershipReason._Left)
@@ -636,7 +636,7 @@ public static partial class Spread
   public sealed partial class TransitionMessage : IStructuralComparable, IComparable, IStructuralEquatable
   {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal string Tag2;
+    internal string GroupName;
     
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal GroupId Origin;
@@ -646,7 +646,7 @@ public static partial class Spread
     {
       get
       {
-        return this.Tag2;
+        return this.GroupName;
       }
     }
 
@@ -664,7 +664,7 @@ public static partial class Spread
     /// </summary>
     public TransitionMessage(string group, GroupId gid)
     {
-      this.Tag2 = group;
+      this.GroupName = group;
       this.Origin = gid;
     }
 
@@ -683,7 +683,7 @@ public static partial class Spread
       IComparer comparer = LanguagePrimitives.FSharpComparer();
       int num2;
       // Any non-zero result decides the order, so Gid is consulted only when the names are equal.
-      int num = num2 = string.CompareOrdinal(this.Tag2, obj.Tag2);
+      int num = num2 = string.CompareOrdinal(this.GroupName, obj.GroupName);
       if (num2 < 0)
       {
         return num;
@@ -713,7 +713,7 @@ public static partial class Spread
     {
       TransitionMessage transitionMessage = (TransitionMessage)obj;
       int num2;
-      int num = num2 = string.CompareOrdinal(this.Tag2, transitionMessage.Tag2);
+      int num = num2 = string.CompareOrdinal(this.GroupName, transitionMessage.GroupName);
       if (num2 < 0)
       {
         return num;
@@ -737,7 +737,7 @@ public static partial class Spread
       // num is 0 here, so this step is just the constant plus Gid's hash.
       num = -1640531527 + (this.Origin.GetHashCode(comp) + ((num << 6) + (num >> 2)));
       int num2 = -1640531527;
-      string text = this.Tag2;
+      string text = this.GroupName;
       int num3;
       if (text != null)
       {

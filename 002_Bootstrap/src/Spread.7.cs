@@ -10,7 +10,7 @@ public static partial class Spread
     public sealed partial class TransitionMessage: Microsoft.FSharp.Core.IStructuralEquatable, IComparable, Microsoft.FSharp.Core.IStructuralComparable
     {
         /// <summary>
-        /// False when obj is not a TransitionMessage. Tag2 is checked first, so Origin is compared
+        /// False when obj is not a TransitionMessage. GroupName is checked first, so Origin is compared
         /// only when the tags match.
         /// </summary>
         public bool Equals(object obj, IEqualityComparer comp)
@@ -18,7 +18,7 @@ public static partial class Spread
             TransitionMessage c = obj as TransitionMessage;
             if (c == null)
                 return false;
-            if (String.Equals(this.Tag2, c.Tag2))
+            if (String.Equals(this.GroupName, c.GroupName))
                 return this.Origin.Equals(c.Origin, comp);
             else
                 return false;
@@ -26,7 +26,7 @@ public static partial class Spread
 
         public bool Equals(TransitionMessage obj)
         {
-            if (String.Equals(this.Tag2, obj.Tag2))
+            if (String.Equals(this.GroupName, obj.GroupName))
                 return this.Origin.Equals(obj.Origin);
             else
                 return false;
