@@ -1,5 +1,5 @@
 // Stand-in for the Spread group-communication daemon, which no package registry serves. It is a
-// single daemon on 127.0.0.1 that speaks the client protocol exactly as 002_Bootstrap/src/Spread*.cs
+// single daemon on 127.0.0.1 that speaks the client protocol exactly as Spread/Spread*.cs
 // writes and reads it: the handshake, private names, joins and leaves, delivery of regular
 // messages, membership messages and kills. Transitions and network partitions need several
 // daemons, so it never sends them. All ints are little-endian.
