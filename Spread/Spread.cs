@@ -80,21 +80,21 @@ public static partial class Spread {
     // Regular is checked before Membership, so a word with both bits set counts as a regular
     // message. The Choice cases are: 1 regular, 2 membership, 3 transition, 4 self-leave.
     if ((masked = (st & MessageFlags.Regular)) != MessageFlags.None) 
-      return Choice<Unit,Unit,Unit,Unit>.NewChoice1Of4((Unit)null);
+      return Choice<Unit,Unit,Unit,Unit>.NewChoice1Of4(null);
     else {
     if ((masked = (st & MessageFlags.Membership)) != MessageFlags.None) {
       // Transition is tested before RegMembership, so a transition that also carries membership
       // bits is still classified as a transition.
       if ((st & MessageFlags.Transition) == MessageFlags.Transition)
-        return Choice<Unit,Unit,Unit,Unit>.NewChoice3Of4((Unit)null);
+        return Choice<Unit,Unit,Unit,Unit>.NewChoice3Of4(null);
       else {
       if ((masked = (st & MessageFlags.RegMembership)) != MessageFlags.None) 
-        return Choice<Unit,Unit,Unit,Unit>.NewChoice2Of4((Unit)null);
+        return Choice<Unit,Unit,Unit,Unit>.NewChoice2Of4(null);
       else {
       // A membership message without RegMembership counts as a self-leave only when CausedByLeave
       // is set. Any other combination is rejected.
       if ((st & MessageFlags.CausedByLeave) == MessageFlags.CausedByLeave)
-        return Choice<Unit,Unit,Unit,Unit>.NewChoice4Of4((Unit)null);
+        return Choice<Unit,Unit,Unit,Unit>.NewChoice4Of4(null);
       else 
         throw new FailureException("Unknown service type");
       }
@@ -141,7 +141,7 @@ public static partial class Spread {
     if ((last >= i))
       {
         do {
-          topGroups[i] = Spread.parseGroup(buffer, (int)(offset + (int)(i * MAX_GROUP_NAME)));
+          topGroups[i] = Spread.parseGroup(buffer, offset + i * MAX_GROUP_NAME);
           i = i + 1;
         } while ((i != (last + 1)));
       }
@@ -179,7 +179,7 @@ public static partial class Spread {
           if (!sameEndian)
             flipInt32(buffer, messOffset);
           int numMessGroups = BitConverter.ToInt32(buffer, messOffset);
-          changes[i] = Spread.parseGroups(buffer, (int)(messOffset + 4), numMessGroups);
+          changes[i] = Spread.parseGroups(buffer, messOffset + 4, numMessGroups);
           messOffset = messOffset + 4 + numMessGroups * MAX_GROUP_NAME;
           i = i + 1;
         } while ((i != (last + 1)));
@@ -278,7 +278,7 @@ public static partial class Spread {
     // The private name is padded with NULs to MAX_GROUP_NAME bytes so it fills the fixed sender
     // field of the header. Non-ASCII characters become '?'.
     byte[] encodedGroup = Encoding.ASCII.GetBytes(thisGroup.PadRight(MAX_GROUP_NAME, '\0'));
-    MailboxProcessor<SpreadMessage> mailbox = MailboxProcessor<SpreadMessage>.Start(new MailboxLoopFactory(thisGroup, stream, encodedGroup), (Option<AsyncGroup>)null);
+    MailboxProcessor<SpreadMessage> mailbox = MailboxProcessor<SpreadMessage>.Start(new MailboxLoopFactory(thisGroup, stream, encodedGroup), null);
     return new PostToMailbox(mailbox);
   }
 

@@ -240,7 +240,7 @@ public static class Program
     {
         // The agent is started before runClient, so events posted by the client always have a
         // running mailbox to land in.
-        MailboxProcessor<Spread.SpreadEvent> events = MailboxProcessor<Spread.SpreadEvent>.Start((FastFunc<MailboxProcessor<Spread.SpreadEvent>, Async<Unit>>)new ConsumerStarter(), (Option<AsyncGroup>)null);
+        MailboxProcessor<Spread.SpreadEvent> events = MailboxProcessor<Spread.SpreadEvent>.Start(new ConsumerStarter(), null);
         // Every SpreadEvent from the client is posted into the agent's queue. Messages are then
         // handled one at a time, in arrival order, on the agent's loop.
         Spread.runClient(endPoint, true, null, new EventForwarder(events));
