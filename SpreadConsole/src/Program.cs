@@ -71,10 +71,10 @@ public static class Program {
                     // Its integer field is 1 here and 0 for "s"; as the received-message handler
                     // prints only messages whose field is 0, that value decides whether the
                     // receiving side prints these bulk messages.
-                    Spread.SpreadMessage withMessage = new Spread.SpreadMessage._Data(new Spread.RegularOutbound(new string[] { group }, Spread.MessageFlags.Causal, 1, bytes));
+                    Spread.SpreadMessage bulkMessage = new Spread.SpreadMessage._Data(new Spread.RegularOutbound(new string[] { group }, Spread.MessageFlags.Causal, 1, bytes));
                     // With a count of zero or less the loop body never runs and nothing is sent.
                     for (int count = 1; count <= n; count++) {
-                      state.outbox.Invoke(withMessage);
+                      state.outbox.Invoke(bulkMessage);
                     }
 
                     return ;
@@ -125,12 +125,12 @@ public static class Program {
     Spread.SpreadEvent._Connection connectionEvent = msg as Spread.SpreadEvent._Connection;
     if (connectionEvent != null) {
       string group = connectionEvent.connection1;
-      FastFunc<Spread.SpreadMessage, Unit> f = connectionEvent.connection2;
+      FastFunc<Spread.SpreadMessage, Unit> channel = connectionEvent.connection2;
       PrintfFormat<FastFunc<string, Unit>, TextWriter, Unit, Unit, string> format = new PrintfFormat<FastFunc<string, Unit>, TextWriter, Unit, Unit, string>("Connected. Private group is %s.");
       Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<string, Unit>>(Console.Out, format).Invoke(group);
       // This is the only place the outbox is replaced. Until a connection event arrives, commands
       // go to the NullChannel set up by AgentStarter and are dropped without output.
-      return new Option<Program.agentState>(new Program.agentState(group, f));
+      return new Option<Program.agentState>(new Program.agentState(group, channel));
     }
 
     Spread.SpreadEvent._Transition transitionEvent = msg as Spread.SpreadEvent._Transition;
@@ -162,14 +162,14 @@ public static class Program {
 
     Spread.SpreadEvent._Message messageEvent = msg as Spread.SpreadEvent._Message;
     if (messageEvent != null) {
-      Spread.RegularInbound t = messageEvent.message1;
+      Spread.RegularInbound message = messageEvent.message1;
       // Only inbound messages whose message field is zero are printed; others are still accepted
       // and keep the state unchanged.
-      if (t.MessageType == 0) {
+      if (message.MessageType == 0) {
         PrintfFormat<FastFunc<int, FastFunc<string, FastFunc<string, Unit>>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<int, string, string>> format = new PrintfFormat<FastFunc<int, FastFunc<string, FastFunc<string, Unit>>>, TextWriter, Unit, Unit, Microsoft.FSharp.Core.Tuple<int, string, string>>("Message: Received %d bytes from %s to %s ");
         // The destination groups are joined with single spaces, so a message to "a" and "b" prints
         // "to a b".
-        Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<int, FastFunc<string, FastFunc<string, Unit>>>>(Console.Out, format).Invoke(t.Data.Length).Invoke(t.Sender).Invoke(string.Join(" ", SeqModule.to_array<string>(t.Groups)));
+        Microsoft.FSharp.Text.Printf.fprintfn<FastFunc<int, FastFunc<string, FastFunc<string, Unit>>>>(Console.Out, format).Invoke(message.Data.Length).Invoke(message.Sender).Invoke(string.Join(" ", SeqModule.to_array<string>(message.Groups)));
       }
 
       return new Option<Program.agentState>(state);
